@@ -286,7 +286,7 @@ namespace CS.Rescue
 
         public static GameWorld World;
 
-        public static bool bZalleRaGame = false;
+        public static bool bCoSpaceGame = false;
         public static GameTeam BlueTeam = new GameTeam();
         public static GameTeam RedTeam = new GameTeam();
         public static int MaxGemNum_FieldA = 24;
@@ -918,6 +918,7 @@ namespace CS.Rescue
 
             view.EyePosition = new Vector3(0.0f, 2.79f, -2.21f);
             view.LookAtPoint = new Vector3(0.0f, 0.44f, -0.22f);
+            SimulationEngine.GlobalInstancePort.Update(view);
         }
 
         void PopulateWorld()

@@ -8,6 +8,7 @@ using System.Drawing.Drawing2D;
 using CS.Rescue.Lib;
 using System.IO;
 using CS.Base.Doc;
+using CS.Rescue.Map;
 using RED_StateMachine;
 
 namespace CS.Rescue
@@ -416,6 +417,7 @@ namespace CS.Rescue
             #region joystick handling
 
             game_controlers.Update();
+            DriveRobotByJoyStick();
 
             #endregion
 

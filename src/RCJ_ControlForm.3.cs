@@ -11,14 +11,13 @@ using System.ComponentModel;
 using Microsoft.Xna.Framework;
 using Microsoft.Robotics.Simulation;
 using Microsoft.Robotics.Simulation.Engine;
-using Microsoft.Robotics.Simulation.Hosting;
 using Microsoft.Robotics.Simulation.Physics;
 using submgr = Microsoft.Dss.Services.SubscriptionManager;
 
 using xna = Microsoft.Xna.Framework;
 using CS.Rescue.Lib;
-using CS.Rescue.Lib.GlobalJudge;
 using CS.Base.Doc;
+using CS.Rescue.Map;
 using CS.Rescue.Properties;
 using CSC_RED_SetupForm;
 

@@ -5,13 +5,11 @@ using System.Windows.Forms;
 using System.IO;
 
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 
 using Microsoft.Ccr.Core;
 
 using Microsoft.Robotics.Simulation;
 using Microsoft.Robotics.Simulation.Engine;
-using Microsoft.Dss.Runtime;
 
 
 using submgr = Microsoft.Dss.Services.SubscriptionManager;
@@ -23,13 +21,10 @@ using CS.Rescue;
 using CS.Rescue.Lib;
 
 using CS.Base;
-using CS.Base.StateMachine;
 using CS.Base.Doc;
-using CS.Base.OpponentMessageSystem;
 
 using CS.Rescue.Map;
 
-using CS.ArchiveResource;
 using CS.Archive;
 using RED_StateMachine;
 using CS.Base.ZigbeeCOM;

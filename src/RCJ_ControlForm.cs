@@ -15,20 +15,15 @@ using System.Xml.Serialization;
 
 using Microsoft.Dss.Core;
 using Microsoft.Dss.Core.Attributes;
-using Microsoft.Dss.Core.DsspHttp;
 using Microsoft.Ccr.Adapters.WinForms;
 using Microsoft.Dss.ServiceModel.Dssp;
 using Microsoft.Dss.ServiceModel.DsspServiceBase;
-using Microsoft.Dss.Core.Transforms;
 using Microsoft.Ccr.Core;
-using Microsoft.Dss.Runtime;
 
 using submgr = Microsoft.Dss.Services.SubscriptionManager;
 
 using Microsoft.Robotics.Simulation;
 using Microsoft.Robotics.Simulation.Engine;
-using Microsoft.Robotics.Simulation.Engine.UI;
-using Microsoft.Robotics.Simulation.Partners;
 using Microsoft.Robotics.Simulation.Physics;
 
 using Microsoft.Robotics.PhysicalModel;

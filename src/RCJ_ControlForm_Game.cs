@@ -3,23 +3,17 @@ using System.Windows.Forms;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Dss.Core; 
-using Microsoft.Dss.Runtime;
 using Microsoft.Dss.ServiceModel.Dssp;
 using Microsoft.Dss.ServiceModel.DsspServiceBase;
 using Microsoft.Ccr.Core;
 
-using Microsoft.Xna.Framework.Input; 
 
 using Microsoft.Robotics.Simulation.Engine;
 using Microsoft.Robotics.Simulation;
 using Microsoft.Robotics.Simulation.Physics;
-using Microsoft.Robotics.Simulation.Partners;
-
-using Microsoft.Xna.Framework.Graphics;
-using VPL;
 
 
-using CsSimulationEngine;
+
 using CS.Rescue.Lib;
 using CS.Rescue.Map;
 

@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace CS.Rescue.Map
+{
+    public class FieldLibForm : Form
+    {
+    }
+}

@@ -21,6 +21,12 @@ namespace CS.Rescue.Map
         public int ID;
         public List<FieldObject> Gems = new List<FieldObject>();
 
+        /// <summary>The loaded field that holds the world point, or null.</summary>
+        public static FieldDesigner FindField(Vector3 world) { return null; }
+        /// <summary>The background's colour at the field-local point.</summary>
+        public System.Drawing.Color GetBackgroundColor(float x, float z) { return System.Drawing.Color.White; }
+        public bool IsObstacle(float x, float z) { return false; }
+
         public void LoadField2016(ref FieldWorld world, bool bSEC) { }
         public void InitFieldMapInfo(string objectBox, string trap, string specialZone, string swampLand, string obstacle) { }
         public FieldObjectType IsInObjectBox(float x, float z) { return FieldObjectType.Out_Field; }

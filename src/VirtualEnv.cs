@@ -12,7 +12,9 @@ namespace CS.Rescue.Map
         SpecialZone,
         Obstacle,
         Entity,
-        SceneObject,
+        // The scene objects of a map are its entities: the load creates them and Ctrl+F10 saves
+        // their poses back.
+        SceneObject = Entity,
         Gem,
         BlueStart,
         RedStart,

@@ -23,6 +23,8 @@ namespace CS.Rescue.Map
 
         /// <summary>The loaded field that holds the world point, or null.</summary>
         public static FieldDesigner FindField(Vector3 world) { return null; }
+        /// <summary>The loaded field with this ID, or null.</summary>
+        public static FieldDesigner GetField(int id) { return null; }
         /// <summary>The background's colour at the field-local point.</summary>
         public System.Drawing.Color GetBackgroundColor(float x, float z) { return System.Drawing.Color.White; }
         public bool IsObstacle(float x, float z) { return false; }

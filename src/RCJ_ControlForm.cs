@@ -703,6 +703,7 @@ namespace CS.Rescue
             Thread ComThread = new Thread(UpdateComInfo);
             // The COM port list is refreshed about once a second on its own thread for as long as
             // the loop runs.
+            ComThread.IsBackground = true;
             ComThread.Start();
 
             #region 救災賽的機器人會收到NSL拋來的對方位置與本方基地位置：需要交叉設定

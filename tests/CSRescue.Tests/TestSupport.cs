@@ -117,5 +117,35 @@ namespace CS.Rescue.Tests
         }
 
         public void Dispose() { timer.Stop(); timer.Dispose(); }
+
+        /// <summary>
+        /// Answers a message box that another thread shows, by clicking the button with this text;
+        /// false when none shows within the time.
+        /// </summary>
+        public static bool AnswerOtherThread(string button, int milliseconds)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (DateTime.Now < end)
+            {
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name.Contains("MessageBox"));
+                if (box != null && box.IsHandleCreated)
+                {
+                    box.BeginInvoke((MethodInvoker)delegate { Click(box, button); });
+                    return true;
+                }
+                System.Threading.Thread.Sleep(50);
+            }
+            return false;
+        }
+
+        /// <summary>Holds or releases the Ctrl key, as Control.ModifierKeys reads it.</summary>
+        public static void HoldControl(bool held)
+        {
+            var flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            object driver = typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUI").GetField("driver", flags).GetValue(null);
+            object keyboard = driver.GetType().GetField("Keyboard", flags).GetValue(driver);
+            var table = (byte[])keyboard.GetType().GetField("key_state_table", flags).GetValue(keyboard);
+            table[(int)Keys.ControlKey] = (byte)(held ? 0x80 : 0);
+        }
     }
 }

@@ -159,13 +159,17 @@ namespace CS.Rescue
 
         private void bt_Cancel_Click(object sender, EventArgs e)
         {
-            if (MessageBox.Show("Quit without save changes?", "Confirm", MessageBoxButtons.YesNo) != DialogResult.Yes)
+            // Yes puts the copies taken when the window opened back into the robot and closes;
+            // No keeps the window and the changes.
+            if (MessageBox.Show("Quit without save changes?", "Confirm", MessageBoxButtons.YesNo) == DialogResult.Yes)
             {
+                this.rob.colors.Clear();
                 foreach (ColorRange range in this.colors)
                 {
-                    this.colors.Add(range.Clone());
-                    this.list_Colors.Items.Add(range);
+                    this.rob.colors.Add(range.Clone());
                 }
+                this.rob.InitLookupTable();
+                this.Close();
             }
         }
 
@@ -196,10 +200,6 @@ namespace CS.Rescue
 
         private void ColorDefinationForm_Load(object sender, EventArgs e)
         {
-            foreach (ColorRange range in this.rob.colors)
-            {
-                this.colors.Add(range.Clone());
-            }
             // Sets the preview to 320x240, the frame size that the pixel clamps in the mouse
             // handlers assume.
             this.pictureBox1.Size = new Size(320, 240);

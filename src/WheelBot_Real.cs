@@ -132,13 +132,7 @@ namespace CS.Rescue.Lib
         /// </summary>
         public RE_Interface Get_RE_Interface()
         {
-            string file = CSF.GetFullFile(DesignFile, CSFolder.CsRescueRoot);
-            try
-            {
-                if (File.Exists(file)) return ObjectXMLSerializer<RE_Interface>.Load(file);
-            }
-            catch (Exception) { }
-            return new RE_Interface();
+            return RE_Interface.Load(CSF.GetFullFile(DesignFile, CSFolder.CsRescueRoot));
         }
     }
 }

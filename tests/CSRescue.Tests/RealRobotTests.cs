@@ -15,7 +15,7 @@ namespace CS.Rescue.Tests
     public class RealRobotTests
     {
         /// <summary>Runs stubs/RobotStandIn/robot_standin.py and collects what it prints.</summary>
-        sealed class StandIn : IDisposable
+        internal sealed class StandIn : IDisposable
         {
             readonly Process process;
             readonly List<string> lines = new List<string>();

@@ -22,7 +22,7 @@ namespace CS.Rescue.Tests
         const string Design = "User/Rescue/Robot/CsBot.rdi";
 
         /// <summary>The sample AI that the build compiles into the service's output folder.</summary>
-        static string SampleAI
+        internal static string SampleAI
         {
             get
             {

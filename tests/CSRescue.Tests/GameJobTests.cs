@@ -1,0 +1,297 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Windows.Forms;
+using CS.Base.Doc;
+using CS.Base.ZigbeeCOM;
+using CS.Rescue.Lib;
+using CS.Rescue.Map;
+using CSC_RED_SetupForm;
+using Microsoft.Xna.Framework;
+using RED_StateMachine;
+using Xunit;
+using static CS.Rescue.Tests.FormHarness;
+
+namespace CS.Rescue.Tests
+{
+    /// <summary>The game's jobs as the control form runs them: settings, maps, robots, pieces, real robots.</summary>
+    public class GameJobTests
+    {
+        static List<RCJ_ControlForm.SBInfoItem> Lines(RCJ_ControlForm form)
+        {
+            return Get<List<RCJ_ControlForm.SBInfoItem>>(form, "SBInfoRec");
+        }
+
+        static bool HasLine(RCJ_ControlForm form, RobotID id, string start)
+        {
+            return Lines(form).Any(i => i.robID == id && i.ShowInfo.StartsWith(start));
+        }
+
+        [Fact]
+        public void HelpAsksForAViewerWhenNoneIsSet()
+        {
+            RCJ_ControlForm form = Open();
+            try
+            {
+                using (var dialogs = new Dialogs().Answer("OK"))
+                {
+                    Call(form, "RCJ_ControlForm_KeyDown", form, new KeyEventArgs(Keys.F1));
+                    Assert.Contains(".pdf", dialogs.Messages.Single());
+                }
+            }
+            finally { Close(form); }
+        }
+
+        [Fact]
+        public void ProfessionalWithAWrongPasswordPlaysAsPlayer()
+        {
+            RCJ_ControlForm form;
+            using (new Dialogs().On<PasswordForm>(f =>
+            {
+                Dialogs.AllControls(f).OfType<TextBox>().First().Text = "wrong";
+                Dialogs.Click(f, "OK");
+            }))
+                form = Open(c => c.User = RSUserType.Professional);
+            try
+            {
+                Assert.True(Get<bool>(form, "bLoaded"));
+                Assert.Equal(RSUserType.Player, Get<Configuration>(form, "sys_config").User);
+            }
+            finally { Close(form); }
+        }
+
+        [Fact]
+        public void CtrlF10SavesTheMovedSceneObjectIntoTheMapArchive()
+        {
+            RCJ_ControlForm form = Open(c => c.User = RSUserType.Developer);
+            try
+            {
+                Get<Configuration>(form, "sys_config").MapVersion = MapVersion.Bath;
+                RE_TriAngleMeshEntity box = Entities(form).EnObjs[0];
+                box.Position = new Vector3(-0.6f, box.Position.Y, box.Position.Z);
+                Dialogs.HoldControl(true);
+                using (new Dialogs().Answer("Yes"))
+                    Call(form, "RCJ_ControlForm_KeyDown", form, new KeyEventArgs(Keys.F10));
+                Dialogs.HoldControl(false);
+
+                using (ZipArchive zip = ZipFile.OpenRead(Get<string>(form, "Map_ArchiveFile")))
+                using (var reader = new StreamReader(zip.Entries.First(e => e.FullName.EndsWith("Field.fd")).Open()))
+                    Assert.Contains("<CX>-0.6</CX>", reader.ReadToEnd());
+                FieldDesigner moved = new FieldDesigner();
+                string bmp = Get<string>(form, "Map_ObstacleBMP_A");
+                moved.InitFieldMapInfo("", "", "", "", bmp);
+                Assert.True(moved.IsObstacle(-0.6f, -0.4f));
+                Assert.False(moved.IsObstacle(0.6f, -0.4f));
+            }
+            finally { Close(form); }
+        }
+
+        [Fact]
+        public void FoundGemDepositedSetAndLeavingTheFieldFollowTheRules()
+        {
+            RCJ_ControlForm form = Open();
+            try
+            {
+                AllEntities all = Entities(form);
+                DIY_WheelWithArm_RobotEntity blue = all.Virtual_Blue;
+                Click(form, "pB_GamePlay_Click");
+
+                var gems = Get<List<RCJ_ControlForm.AIGemInfo>>(form, "All_AIGems");
+                RCJ_ControlForm.AIGemInfo red = gems.First(g => g.type == GemType.RedGem && g.FID == RCJ_ControlForm.FieldID.Real);
+                red.gem.SetPose(blue.RulePos_Unload.Left_CS_Pos);
+                blue.RobSearchState = DIY_WheelWithArm_RobotEntity.SearchState.FoundObj;
+                Dialogs.Pump(150);
+                Assert.Equal(110, GameInfo.BlueTeam.Score);
+                Assert.True(red.gem.Position.X > 1000);
+                Assert.True(HasLine(form, RobotID.Blue1, "Found RedGem  +10"));
+
+                // With a red, green and blue set on board, a deposit in World1 pays the set's reward.
+                GameInfo.BlueTeam.RobA.LoadOneGem(15, GemType.GreenGem);
+                GameInfo.BlueTeam.RobA.LoadOneGem(20, GemType.BlueGem);
+                GameInfo.BlueTeam.RobA.LastReplace_Time = DateTime.Now.AddMinutes(-1);
+                blue.SetPose(new Vector3(0, 0.022f, 0), new Vector3());
+                blue.RobSearchState = DIY_WheelWithArm_RobotEntity.SearchState.UnloadingEnd;
+                Dialogs.Pump(150);
+                Assert.True(GameInfo.BlueTeam.RobA.bUnloadingGem);
+                blue.SetPose(new Vector3(-0.5f, 0.022f, 0), new Vector3());
+                Dialogs.Pump(150);
+                Assert.Equal(110 + 45 + 90, GameInfo.BlueTeam.Score);
+                Assert.True(HasLine(form, RobotID.Blue1, "RGB Deposited  +90"));
+                Assert.Equal(0, GameInfo.BlueTeam.RobA.GetTotalGemNum());
+
+                blue.SetPose(new Vector3(-1.5f, 0.022f, 0), new Vector3());
+                Dialogs.Pump(150);
+                Assert.True(GameInfo.BlueTeam.RobA.PenaltyTime > 0);
+                Assert.True(HasLine(form, RobotID.Blue1, "Penalty"));
+                Assert.False(all.Field1.IsOutField_NoFrame(blue.Position.X, blue.Position.Z));
+
+                using (new Dialogs().Answer("Yes"))
+                    Click(form, "pB_GameReset_Click");
+                Assert.Equal(red.OriginPos, red.gem.Position);
+            }
+            finally { Close(form); }
+        }
+
+        [Fact]
+        public void PenaltyDialogFreezesTheChosenRobot()
+        {
+            RCJ_ControlForm form = Open();
+            try
+            {
+                Click(form, "pB_GamePlay_Click");
+                using (new Dialogs().On<PenaltyForm>(f =>
+                {
+                    Dialogs.AllControls(f).OfType<CheckBox>().First(c => c.Text.Contains("Blue")).Checked = true;
+                    Dialogs.Click(f, "OK");
+                }))
+                    Click(form, "lb_GamePenalty_Click");
+                Assert.True(GameInfo.BlueTeam.RobA.PenaltyTime > 0);
+                Assert.True(GameInfo.RedTeam.RobA.PenaltyTime <= 0);
+
+                Entities(form).Virtual_Blue.SetSpeed(5, 5);
+                Dialogs.Pump(200);
+                Assert.Equal(new[] { 0, 0 }, ControlFormTests.Speeds(Entities(form).Virtual_Blue));
+            }
+            finally { Close(form); }
+        }
+
+        [Fact]
+        public void AgentsMoveOnFieldTwoAndGoBackOnReady()
+        {
+            RCJ_ControlForm form = Open();
+            try
+            {
+                List<IAgent> agents = Entities(form).IAgents;
+                Assert.Equal(2, agents.Count);
+                Vector3[] starts = agents.Select(a => a.Position).ToArray();
+                Click(form, "lb_WorldB_Click");
+                Click(form, "pB_GamePlay_Click");
+                Assert.Equal(GameState.World2, GameInfo.game_state);
+                Dialogs.Pump(600);
+                Assert.True(agents.All(a => a.Position != starts[agents.IndexOf(a)]));
+                Assert.True(agents.All(a => !Entities(form).Field2.IsOutField_NoFrame(a.Position.X, a.Position.Z - 10)));
+
+                using (new Dialogs().Answer("Yes"))
+                    Click(form, "pB_GameStop_Click");
+                Assert.Equal(starts, agents.Select(a => a.Position).ToArray());
+            }
+            finally { Close(form); }
+        }
+
+        [Fact]
+        public void DebugWindowShowsTheAITextAndTheEditorSavesTheSource()
+        {
+            RCJ_ControlForm form = Open();
+            try
+            {
+                Assert.True(Entities(form).Virtual_Blue.LoadAI(RobotTests.SampleAI));
+                Click(form, "pB_GamePlay_Click");
+                Click(form, "pB_AIDebug_Click");
+                Dialogs.Pump(200);
+                var debug = Get<RobotDebugInfo>(form, "RobotDebugForm");
+                Assert.Contains(Entities(form).Virtual_Blue.GetDebugInfo().Split('\n')[0],
+                    Dialogs.AllControls(debug).OfType<TextBox>().Single().Text);
+                using (new Dialogs().Answer("Yes"))
+                    Click(form, "pB_GameStop_Click");
+
+                using (new Dialogs().On<RED_StateMachineForm>(f =>
+                {
+                    TextBox source = Dialogs.AllControls(f).OfType<TextBox>().Single();
+                    Assert.Contains("CsBot_Step", source.Text);
+                    source.Text += "\r\n/* edited */";
+                    Dialogs.Click(f, "Save");
+                    f.Close();
+                }))
+                    Click(form, "pB_AI_Click");
+                string saved = File.ReadAllText(Path.Combine(RED_StateMachineForm.TemplateFolder, RED_StateMachineForm.SourceName));
+                Assert.EndsWith("/* edited */", saved);
+            }
+            finally { Close(form); }
+        }
+
+        [Fact]
+        public void RealBlueConnectsDrivesReadsAndFallsBackWhenUnplugged()
+        {
+            using (var standIn = new RealRobotTests.StandIn(""))
+            {
+                COMPortInfo.Update_COMPortsInfo();
+                RCJ_ControlForm form = Open();
+                try
+                {
+                    AllEntities all = Entities(form);
+                    object[] robot = { all.Real_Blue };
+                    bool connected;
+                    using (new Dialogs().On<AddRealRobotForm>(f =>
+                    {
+                        Dialogs.AllControls(f).OfType<ComboBox>().Single().SelectedItem = standIn.Pty;
+                        Dialogs.Click(f, "OK");
+                    }))
+                        connected = (bool)Call(form, "ConectRealRobot", robot);
+                    Assert.True(connected && all.Real_Blue.bConnected);
+                    Call(form, "SelectRobot", all.Real_Blue);
+
+                    Call(form, "RCJ_ControlForm_KeyDown", form, new KeyEventArgs(Keys.Up));
+                    Assert.True(standIn.Got("S 3 3"));
+                    PictureBox stick = Get<PictureBox>(form, "picJoystickA");
+                    Call(form, "picJoystickA_MouseMove", stick, new MouseEventArgs(MouseButtons.Left, 0, stick.Width / 2, 0, 0));
+                    Assert.True(standIn.Got("S 5 5"));
+
+                    Call(form, "LoadConditionPanel");
+                    Dialogs.Pump(300);
+                    object first = Get<System.Collections.IList>(form, "sensorCC")[0];
+                    Assert.Equal(40, Get<int>(first, "Value"));
+
+                    using (var dialogs = new Dialogs().Answer("OK"))
+                    {
+                        Click(form, "PB_RealBlue_DoubleClick");
+                        Assert.Contains(all.Real_Blue.GetID(), dialogs.Messages.Single());
+                    }
+
+                    standIn.Kill();
+                    Dialogs.Pump(1000);
+                    Assert.Same(all.Virtual_Blue, all.SelectedRobot);
+                    Assert.False(all.Real_Blue.bConnected);
+                }
+                finally { Close(form); }
+            }
+        }
+
+        [Fact]
+        public void CoSpaceGameWithTwoRealRobotsReachesWorldTwoOnTheirTeleport()
+        {
+            using (var blueStandIn = new RealRobotTests.StandIn("--teleport-after 0"))
+            using (var redStandIn = new RealRobotTests.StandIn("--teleport-after 0 --teleport 2"))
+            {
+                Environment.SetEnvironmentVariable(COMPortInfo.PortsSetting, blueStandIn.Pty + ":" + redStandIn.Pty);
+                COMPortInfo.Update_COMPortsInfo();
+                RCJ_ControlForm form = Open(c =>
+                {
+                    c.bSetCompetitionDuration = true;
+                    c.CompetitionDuration_CS = 1;
+                    c.CompetitionDuration_CS_Diff = 1;
+                });
+                try
+                {
+                    AllEntities all = Entities(form);
+                    Assert.True(all.Real_Blue.Connect(blueStandIn.Pty, 1));
+                    Assert.True(all.Real_Red.Connect(redStandIn.Pty, 2));
+                    Click(form, "lb_GameCoSpace_Click");
+                    using (new Dialogs().On<RealbotConfigForm>(f => Dialogs.Click(f, "OK")))
+                        Click(form, "pB_GamePlay_Click");
+                    Assert.Equal(GameState.World2, GameInfo.game_state);
+                    Assert.True(blueStandIn.Got("PLAY"));
+
+                    Dialogs.Pump(1500);
+                    Assert.True(GameInfo.BlueTeam.RobA.bTeleported && GameInfo.RedTeam.RobA.bTeleported);
+                    Assert.True(HasLine(form, RobotID.Blue1, "Teleported") && HasLine(form, RobotID.Red1, "Teleported"));
+                    Assert.Equal(200, GameInfo.BlueTeam.Score);
+                    Assert.False(all.Field2.IsOutField_NoFrame(all.Virtual_Blue.Position.X, all.Virtual_Blue.Position.Z - 10));
+                    Assert.False(all.Field2.IsOutField_NoFrame(all.Virtual_Red.Position.X, all.Virtual_Red.Position.Z - 10));
+                }
+                finally { Close(form); }
+            }
+        }
+    }
+}

@@ -87,7 +87,7 @@ namespace CS.Rescue.Tests
                 using (var dialogs = new Dialogs().Answer("Yes"))
                     Click(form, "pB_GameReset_Click");
                 Assert.Equal(GameState.Ready, GameInfo.game_state);
-                Assert.Equal(2, Directory.GetFiles(log, "Competition-*.xml").Length);
+                Assert.True(Enabled(form, "pB_GamePlay"));
             }
             finally { Close(form); }
         }

@@ -51,6 +51,9 @@ namespace CS.Rescue.Tests
         /// <summary>Closes the form, answering its quit question.</summary>
         public static void Close(RCJ_ControlForm form)
         {
+            // The radio links are the process's own; the next form must not see them.
+            Entities(form).Real_Blue.Close();
+            Entities(form).Real_Red.Close();
             using (new Dialogs().Answer("Yes"))
                 form.Close();
             Get<ScoreBoardForm>(form, "scoreForm")?.Close();

@@ -16,11 +16,12 @@ namespace CS.Rescue.Tests
         {
             TestData.Fresh();
             ControlPanelPort.Reset();
+            int before = SimulationEngine.GlobalInstancePort.Entities.Count;
 
             Assert.NotNull(DssHost.Program.StartService(typeof(RCJ_ControlForm).Assembly));
 
             Assert.True(ControlPanelPort.WaitForShutdown(30000));
-            var names = SimulationEngine.GlobalInstancePort.Entities.Select(e => e.State.Name).ToList();
+            var names = SimulationEngine.GlobalInstancePort.Entities.Skip(before).Select(e => e.State.Name).ToList();
             Assert.Contains("Sky", names);
             Assert.Contains("Sun", names);
             Assert.Contains("Sun1", names);

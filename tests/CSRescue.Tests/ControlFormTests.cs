@@ -64,6 +64,8 @@ namespace CS.Rescue.Tests
                 Dialogs.Pump(1500);
                 Assert.True(GameInfo.elapse_time.TotalSeconds >= 1);
                 Assert.NotEqual(start, all.Virtual_Blue.Position);
+                object colour = Get<System.Collections.IList>(form, "sensorCC")[3];
+                Assert.True(Get<int>(colour, "Value") > 0);
                 Assert.Contains(Get<System.Collections.Generic.List<RCJ_ControlForm.SBInfoItem>>(form, "SBInfoRec"),
                     i => i.robID == RobotID.Red1 && i.ShowInfo.StartsWith("Start"));
                 Assert.Contains("100", string.Join(" ", Dialogs.AllControls(Get<ScoreBoardForm>(form, "scoreForm")).Select(c => c.Text)));

@@ -12,6 +12,7 @@ using CSC_RED_SetupForm;
 using Microsoft.Xna.Framework;
 using RED_StateMachine;
 using Xunit;
+using Robot = CS.Rescue.Lib.DIY_WheelWithArm_RobotEntity;
 using static CS.Rescue.Tests.FormHarness;
 
 namespace CS.Rescue.Tests
@@ -42,6 +43,47 @@ namespace CS.Rescue.Tests
                 }
             }
             finally { Close(form); }
+        }
+
+        [Fact]
+        public void CtrlSOpensThePlatformSettings()
+        {
+            RCJ_ControlForm form = Open();
+            try
+            {
+                Dialogs.HoldControl(true);
+                Call(form, "RCJ_ControlForm_KeyDown", form, new KeyEventArgs(Keys.S));
+                Dialogs.HoldControl(false);
+                PlatformSlectionForm settings = Application.OpenForms.OfType<PlatformSlectionForm>().Single();
+                Assert.True(settings.Visible);
+                settings.Close();
+            }
+            finally { Close(form); }
+        }
+
+        [Fact]
+        public void AnnouncementsAreSpokenWhenTheTeamFolderAsksForVoice()
+        {
+            string bin = Path.Combine(TestData.Fresh(), "bin");
+            Directory.CreateDirectory(bin);
+            string spoken = Path.Combine(bin, "spoken.txt");
+            File.WriteAllText(Path.Combine(bin, "espeak-ng"), "#!/bin/sh\ncat >> \"" + spoken + "\"\n");
+            System.Diagnostics.Process.Start("chmod", "+x \"" + Path.Combine(bin, "espeak-ng") + "\"").WaitForExit();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+            RCJ_ControlForm form = Open();
+            try
+            {
+                File.WriteAllText(CSF.GetFullFile("voice.txt", CSFolder.Team), "");
+                Click(form, "pB_GamePlay_Click");
+                Dialogs.Pump(1000);
+                Assert.Contains("team start game 100 points", File.ReadAllText(spoken));
+            }
+            finally
+            {
+                Close(form);
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
         }
 
         [Fact]
@@ -120,6 +162,13 @@ namespace CS.Rescue.Tests
                 Assert.Equal(110 + 45 + 90, GameInfo.BlueTeam.Score);
                 Assert.True(HasLine(form, RobotID.Blue1, "RGB Deposited  +90"));
                 Assert.Equal(0, GameInfo.BlueTeam.RobA.GetTotalGemNum());
+
+                // A trap takes away the score of what is on board.
+                GameInfo.BlueTeam.RobA.LoadOneGem(10, GemType.RedGem);
+                blue.SetPose(new Vector3(0.6f, 0.022f, 0.4f), new Vector3());
+                Dialogs.Pump(150);
+                Assert.Equal(110 + 45 + 90 - 10, GameInfo.BlueTeam.Score);
+                Assert.True(HasLine(form, RobotID.Blue1, "In Trap  -10"));
 
                 blue.SetPose(new Vector3(-1.5f, 0.022f, 0), new Vector3());
                 Dialogs.Pump(150);
@@ -207,6 +256,44 @@ namespace CS.Rescue.Tests
                     Click(form, "pB_AI_Click");
                 string saved = File.ReadAllText(Path.Combine(RED_StateMachineForm.TemplateFolder, RED_StateMachineForm.SourceName));
                 Assert.EndsWith("/* edited */", saved);
+            }
+            finally { Close(form); }
+        }
+
+        [Fact]
+        public void ColourEditorAddsEditsExportsSavesAndDeletesRanges()
+        {
+            RCJ_ControlForm form = Open();
+            try
+            {
+                DIY_WheelWithArm_RobotEntity blue = Entities(form).Virtual_Blue;
+                Click(form, "label_Map_Edit_Click");
+                ColorDefinationForm editor = Get<ColorDefinationForm>(form, "ColorDef_Form");
+                Dialogs.Click(editor, "Add");
+                ListBox list = Get<ListBox>(editor, "list_Colors");
+                list.SelectedIndex = list.Items.Count - 1;
+                Get<TextBox>(editor, "textBox_Name").Text = "ball";
+                Get<NumericUpDown>(editor, "nUD_Max1").Value = 200;
+                Assert.Equal("ball", blue.colors.Last().Name);
+                Assert.Equal(200, blue.colors.Last().Max1);
+
+                string header = Path.Combine(CSF.Get(CSFolder.Team), "Color.h");
+                using (new Dialogs().On<Form>(f =>
+                {
+                    Dialogs.AllControls(f).OfType<ComboBox>().First(c => c.Text == "Color.h").Text = header;
+                    Dialogs.Click(f, "Save");
+                }))
+                    Dialogs.Click(editor, "C");
+                Assert.Contains("{0,200,0,0,0,0,0,0}", File.ReadAllText(header));
+
+                Dialogs.Click(editor, "Save");
+                Robot next = new Robot(CSF.GetFullFile("User/Rescue/Robot/CsBot.rdi", CSFolder.CsRescueRoot), new Vector3(), new Vector3());
+                Assert.Equal("ball", next.colors.Last().Name);
+
+                list.SelectedIndex = list.Items.Count - 1;
+                Dialogs.Click(editor, "Delete");
+                Assert.DoesNotContain(blue.colors, c => c.Name == "ball");
+                editor.Close();
             }
             finally { Close(form); }
         }

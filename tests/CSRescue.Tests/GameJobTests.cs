@@ -184,6 +184,46 @@ namespace CS.Rescue.Tests
         }
 
         [Fact]
+        public void SetDepositedInWorldTwoPlacesASuperGemThatTheTimerForgets()
+        {
+            RCJ_ControlForm form = Open(c => c.bRegenrateGem = true);
+            try
+            {
+                DIY_WheelWithArm_RobotEntity blue = Entities(form).Virtual_Blue;
+                Click(form, "lb_WorldB_Click");
+                Click(form, "pB_GamePlay_Click");
+                var gems = Get<List<RCJ_ControlForm.AIGemInfo>>(form, "All_AIGems");
+                int count = gems.Count;
+                foreach (GemType type in new[] { GemType.RedGem, GemType.GreenGem, GemType.BlueGem })
+                    GameInfo.BlueTeam.RobA.LoadOneGem(10, type);
+                GameInfo.BlueTeam.RobA.LastReplace_Time = DateTime.Now.AddMinutes(-1);
+                blue.SetPose(new Vector3(0, 0.022f, 10), new Vector3());
+                blue.RobSearchState = DIY_WheelWithArm_RobotEntity.SearchState.UnloadingEnd;
+                Dialogs.Pump(150);
+                blue.SetPose(new Vector3(-0.5f, 0.022f, 10), new Vector3());
+                Dialogs.Pump(150);
+
+                Assert.Equal(130, GameInfo.BlueTeam.Score);
+                Assert.True(HasLine(form, RobotID.Blue1, "Platinum created") || HasLine(form, RobotID.Blue1, "Super1Gem created"));
+                RCJ_ControlForm.AIGemInfo super = gems.Last();
+                Assert.Equal(count + 1, gems.Count);
+                Assert.Equal(90, super.score);
+                Assert.False(Entities(form).Field2.IsOutField_NoFrame(super.gem.Position.X, super.gem.Position.Z - 10));
+                int[] data;
+                Assert.True(blue.GetData(out data) && data[11] == 1);
+
+                // Collected gems come back on the position-history timer, which also forgets the
+                // super gem's place after a while.
+                RCJ_ControlForm.AIGemInfo first = gems[0];
+                first.gem.SetPose(first.OriginPos + new Vector3(1600, 0, 1600));
+                for (int i = 0; i < 30; i++) Click(form, "PosHis_Tick");
+                Assert.Equal(first.OriginPos, first.gem.Position);
+                Assert.True(blue.GetData(out data) && data[11] == 0);
+            }
+            finally { Close(form); }
+        }
+
+        [Fact]
         public void PenaltyDialogFreezesTheChosenRobot()
         {
             RCJ_ControlForm form = Open();

@@ -4,6 +4,10 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using CS.Base.Doc;
+using Xunit;
+
+// The forms, the platform's settings and the simulation are shared by the whole process.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace CS.Rescue.Tests
 {

@@ -63,8 +63,6 @@ namespace CS.Rescue.Lib
         public const float DepositSeconds = 2;
         /// <summary>Distance from the centre to each colour sensor (m); the sensors sit 45 degrees left and right.</summary>
         public const float ColorSensorDistance = 0.066f;
-        /// <summary>A gem this close to a colour sensor (m) can be collected, as the rules check.</summary>
-        public const float GemReach = 0.06f;
         /// <summary>A colour sensor sees a gem this close to it (m).</summary>
         public const float GemSeen = 0.04f;
         public const int MaxAISensors = 28;
@@ -90,7 +88,8 @@ namespace CS.Rescue.Lib
         int superNum, superX, superY;
         int teleport;
         int message;
-        int loadedObjects;
+        /// <summary>The game's record of what this robot carries; the form hands it in.</summary>
+        internal GameRobot GameRobot;
         float depositTime;
         float frameTime;
         byte[] lookup = new byte[32768];
@@ -153,7 +152,6 @@ namespace CS.Rescue.Lib
                     if (depositTime >= DepositSeconds)
                     {
                         RobSearchState = SearchState.UnloadingEnd;
-                        loadedObjects = 0;
                     }
                 }
             }
@@ -193,7 +191,6 @@ namespace CS.Rescue.Lib
             {
                 if (RobSearchState == SearchState.searching && output.action == ActionCollect)
                 {
-                    if (GemInReach() && loadedObjects < MaxLoad()) loadedObjects++;
                     RobSearchState = SearchState.FoundObj;
                 }
                 else if (RobSearchState == SearchState.searching && output.action == ActionDeposit)
@@ -207,23 +204,14 @@ namespace CS.Rescue.Lib
             message = output.message;
         }
 
-        bool GemInReach()
-        {
-            UnloadRulePos probes = RulePos_Unload;
-            foreach (RE_GEM gem in NearbyGems())
-                if (FlatDistance(gem.Position, probes.Left_CS_Pos) < GemReach ||
-                    FlatDistance(gem.Position, probes.Right_CS_Pos) < GemReach) return true;
-            return false;
-        }
-
-        int MaxLoad()
-        {
-            FieldDesigner field = FieldDesigner.FindField(Position);
-            return field == null ? 6 : field.field_info.MaxLoadGem;
-        }
-
         /// <summary>Point k exists in the teleport tables of World2's field (entry 0 is the rules' own).</summary>
-        static bool IsTeleportPoint(int k)
+        int LoadedObjects()
+        {
+            GameRobot record = GameRobot;
+            return record == null ? 0 : record.GetTotalGemNum();
+        }
+
+        internal static bool IsTeleportPoint(int k)
         {
             if (k <= 0) return false;
             FieldDesigner field = FieldDesigner.GetField(2);
@@ -266,7 +254,7 @@ namespace CS.Rescue.Lib
                 case COMPONENT_ENUM.Position_Y: return AIPoint(Position, bPoseUpdate && !bInBlindArea).Y;
                 case COMPONENT_ENUM.SuperObj_Num: return superNum;
                 case COMPONENT_ENUM.Compass: return ((int)Math.Round(Rotation.Y) % 360 + 360) % 360;
-                case COMPONENT_ENUM.LoadedObjects: return loadedObjects;
+                case COMPONENT_ENUM.LoadedObjects: return LoadedObjects();
                 default: return 0;
             }
         }
@@ -541,7 +529,6 @@ namespace CS.Rescue.Lib
             aiTeamName = (TextFunction)Marshal.GetDelegateForFunctionPointer(teamName, typeof(TextFunction));
             aiDebugInfo = (TextFunction)Marshal.GetDelegateForFunctionPointer(debugInfo, typeof(TextFunction));
             aiStep = (StepFunction)Marshal.GetDelegateForFunctionPointer(step, typeof(StepFunction));
-            lock (sync) loadedObjects = 0;
             return true;
         }
 
@@ -588,7 +575,7 @@ namespace CS.Rescue.Lib
             System.Drawing.Point pos = AIPoint(Position, bPoseUpdate && !bInBlindArea);
             input.pos_x = pos.X;
             input.pos_y = pos.Y;
-            input.loaded_objects = loadedObjects;
+            input.loaded_objects = LoadedObjects();
             input.super_num = superNum;
             input.super_x = superX;
             input.super_y = superY;

@@ -241,11 +241,12 @@ namespace CS.Rescue
             }
         }
 
-        DIY_WheelWithArm_RobotEntity AddCsBot(string name, string rdiFile, Vector3 pos, Vector3 rot)
+        DIY_WheelWithArm_RobotEntity AddCsBot(string name, GameRobot record, string rdiFile, Vector3 pos, Vector3 rot)
         {
             DIY_WheelWithArm_RobotEntity robot = new DIY_WheelWithArm_RobotEntity(
                 CSF.GetFullFile(rdiFile, CSFolder.CsRescueRoot), pos, rot);
             robot.State.Name = name;
+            robot.GameRobot = record;
             robot.UnLoadAI();
             robot.StartSearch();
             SimulationEngine.GlobalInstancePort.Insert(robot);
@@ -254,22 +255,22 @@ namespace CS.Rescue
 
         void AddCsBot_VirtualBlue(Vector3 pos, Vector3 rot)
         {
-            allEntities.Virtual_Blue = AddCsBot("Virtual Blue", sys_config.CsBot_RDI_File, pos, rot);
+            allEntities.Virtual_Blue = AddCsBot("Virtual Blue", GameInfo.BlueTeam.RobA, sys_config.CsBot_RDI_File, pos, rot);
         }
 
         void AddCsBot_VirtualRed(Vector3 pos, Vector3 rot)
         {
-            allEntities.Virtual_Red = AddCsBot("Virtual Red", sys_config.CsBot_RDI_File, pos, rot);
+            allEntities.Virtual_Red = AddCsBot("Virtual Red", GameInfo.RedTeam.RobA, sys_config.CsBot_RDI_File, pos, rot);
         }
 
         void AddCsBot_BNR_VirtualBlue(Vector3 pos, Vector3 rot)
         {
-            allEntities.Virtual_Blue = AddCsBot("Virtual Blue", sys_config.CsBot_BotNRoll_RDI_File, pos, rot);
+            allEntities.Virtual_Blue = AddCsBot("Virtual Blue", GameInfo.BlueTeam.RobA, sys_config.CsBot_BotNRoll_RDI_File, pos, rot);
         }
 
         void AddCsBot_BNR_VirtualRed(Vector3 pos, Vector3 rot)
         {
-            allEntities.Virtual_Red = AddCsBot("Virtual Red", sys_config.CsBot_BotNRoll_RDI_File, pos, rot);
+            allEntities.Virtual_Red = AddCsBot("Virtual Red", GameInfo.RedTeam.RobA, sys_config.CsBot_BotNRoll_RDI_File, pos, rot);
         }
 
         /// <summary>

@@ -641,10 +641,10 @@ namespace CS.Rescue
 
 
             #region Load Field
-            // Fields are loaded only for MapVersion P2016. With any other version,
-            // allEntities.ViewUpdater, EnObjs and the fields are never created, and the steps
-            // below that use them depend on this load.
-            if (sys_config.MapVersion == MapVersion.P2016)
+            // Both map versions keep their fields in the same archive, so both are loaded here;
+            // the steps below that use allEntities.ViewUpdater, EnObjs and the fields depend on
+            // this load. Bath maps can also be edited (Ctrl+F10, Ctrl+F11).
+            if (sys_config.MapVersion == MapVersion.P2016 || sys_config.MapVersion == MapVersion.Bath)
             {
                 LoadFields_M2016();
             } 

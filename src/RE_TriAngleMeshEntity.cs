@@ -1,22 +1,21 @@
 using Microsoft.Robotics.Simulation.Engine;
 using Microsoft.Robotics.Simulation.Physics;
-using Microsoft.Xna.Framework;
 
 namespace CS.Rescue.Lib
 {
     /// <summary>
     /// A map's scene object. It is shown only between its appear and disappear times (game
     /// seconds; a disappear time of 0 or less means no end, so 0 and 0 is always) and always while
-    /// the game is Ready, so the poses that Ctrl+F10 reads back are where the objects stand.
-    /// Outside its time it waits HiddenDepth metres below its place.
+    /// the game is Ready. Hiding leaves its pose alone, so the poses that Ctrl+F10 reads back are
+    /// always where the objects stand.
     /// </summary>
     public class RE_TriAngleMeshEntity : TriangleMeshEnvironmentEntity
     {
-        public const float HiddenDepth = 100f;
-
         int appearTime;
         int disappearTime;
-        bool hidden;
+
+        /// <summary>Whether the object is in the scene at the moment.</summary>
+        public bool Shown { get; private set; } = true;
 
         /// <summary>The robots of the game, for objects that act on them.</summary>
         public DIY_WheelWithArm_RobotEntity BlueRobot;
@@ -42,9 +41,7 @@ namespace CS.Rescue.Lib
             double seconds = GameInfo.elapse_time.TotalSeconds;
             bool show = GameInfo.game_state == GameState.Ready ||
                 (seconds >= appearTime && (disappearTime <= 0 || seconds < disappearTime));
-            if (show == !hidden) return;
-            hidden = !show;
-            Position = Position + new Vector3(0, hidden ? -HiddenDepth : HiddenDepth, 0);
+            Shown = show;
         }
     }
 }

@@ -111,7 +111,7 @@ namespace CS.Rescue.Lib
             int[] values;
             int teleport;
             if (link == null || !link.GetSensors(out values, out teleport)) return 0;
-            return teleport;
+            return DIY_WheelWithArm_RobotEntity.IsTeleportPoint(teleport) ? teleport : 0;
         }
 
         /// <summary>The last sensor values, in the sensor panel's order; false when none came yet.</summary>

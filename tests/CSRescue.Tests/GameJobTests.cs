@@ -36,9 +36,13 @@ namespace CS.Rescue.Tests
             RCJ_ControlForm form = Open();
             try
             {
+                // No desktop program is found for the help file's type.
+                string path = Environment.GetEnvironmentVariable("PATH");
+                Environment.SetEnvironmentVariable("PATH", "/nonexistent");
                 using (var dialogs = new Dialogs().Answer("OK"))
                 {
                     Call(form, "RCJ_ControlForm_KeyDown", form, new KeyEventArgs(Keys.F1));
+                    Environment.SetEnvironmentVariable("PATH", path);
                     Assert.Contains(".pdf", dialogs.Messages.Single());
                 }
             }
@@ -64,13 +68,10 @@ namespace CS.Rescue.Tests
         [Fact]
         public void AnnouncementsAreSpokenWhenTheTeamFolderAsksForVoice()
         {
-            string bin = Path.Combine(TestData.Fresh(), "bin");
-            Directory.CreateDirectory(bin);
-            string spoken = Path.Combine(bin, "spoken.txt");
-            File.WriteAllText(Path.Combine(bin, "espeak-ng"), "#!/bin/sh\ncat >> \"" + spoken + "\"\n");
-            System.Diagnostics.Process.Start("chmod", "+x \"" + Path.Combine(bin, "espeak-ng") + "\"").WaitForExit();
+            string spoken = Path.Combine(TestData.Fresh(), "spoken.txt");
+            Environment.SetEnvironmentVariable("SPEECH_STANDIN_LOG", spoken);
             string path = Environment.GetEnvironmentVariable("PATH");
-            Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(TestData.RepoRoot, "stubs", "Speech") + ":" + path);
             RCJ_ControlForm form = Open();
             try
             {
@@ -107,10 +108,9 @@ namespace CS.Rescue.Tests
         [Fact]
         public void CtrlF10SavesTheMovedSceneObjectIntoTheMapArchive()
         {
-            RCJ_ControlForm form = Open(c => c.User = RSUserType.Developer);
+            RCJ_ControlForm form = Open(c => { c.User = RSUserType.Developer; c.MapVersion = MapVersion.Bath; });
             try
             {
-                Get<Configuration>(form, "sys_config").MapVersion = MapVersion.Bath;
                 RE_TriAngleMeshEntity box = Entities(form).EnObjs[0];
                 box.Position = new Vector3(-0.6f, box.Position.Y, box.Position.Z);
                 Dialogs.HoldControl(true);
@@ -121,7 +121,7 @@ namespace CS.Rescue.Tests
                 using (ZipArchive zip = ZipFile.OpenRead(Get<string>(form, "Map_ArchiveFile")))
                 using (var reader = new StreamReader(zip.Entries.First(e => e.FullName.EndsWith("Field.fd")).Open()))
                     Assert.Contains("<CX>-0.6</CX>", reader.ReadToEnd());
-                FieldDesigner moved = new FieldDesigner();
+                FieldDesigner moved = new FieldDesigner { ID = 8, Position = new Microsoft.Robotics.PhysicalModel.Vector3(0, 0, 200) };
                 string bmp = Get<string>(form, "Map_ObstacleBMP_A");
                 moved.InitFieldMapInfo("", "", "", "", bmp);
                 Assert.True(moved.IsObstacle(-0.6f, -0.4f));
@@ -153,7 +153,7 @@ namespace CS.Rescue.Tests
                 GameInfo.BlueTeam.RobA.LoadOneGem(15, GemType.GreenGem);
                 GameInfo.BlueTeam.RobA.LoadOneGem(20, GemType.BlueGem);
                 GameInfo.BlueTeam.RobA.LastReplace_Time = DateTime.Now.AddMinutes(-1);
-                blue.SetPose(new Vector3(0, 0.022f, 0), new Vector3());
+                blue.SetPose(new Vector3(0.08f, 0.022f, 0.05f), new Vector3());
                 blue.RobSearchState = DIY_WheelWithArm_RobotEntity.SearchState.UnloadingEnd;
                 Dialogs.Pump(150);
                 Assert.True(GameInfo.BlueTeam.RobA.bUnloadingGem);

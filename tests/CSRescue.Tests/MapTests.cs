@@ -223,13 +223,14 @@ namespace CS.Rescue.Tests
 
             new ObjToBMP().SaveObstacleBMP(design + @"Entity\", ve, design + @"FieldA\Obstacle.bmp", design + @"FieldB\Obstacle.bmp");
 
-            FieldDesigner b = new FieldDesigner { ID = 9 };
+            // Test fields stand far from the game's fields, so that FindField never takes them for one.
+            FieldDesigner b = new FieldDesigner { ID = 9, Position = new Microsoft.Robotics.PhysicalModel.Vector3(0, 0, 300) };
             b.InitFieldMapInfo(null, null, null, null, design + @"FieldB\Obstacle.bmp");
             Assert.True(b.IsObstacle(0f, 0.5f));
             Assert.True(b.IsObstacle(0.13f, 0.5f));
             Assert.False(b.IsObstacle(0.08f, 0.58f));
             Assert.False(b.IsObstacle(0.6f, -0.4f));
-            FieldDesigner a = new FieldDesigner { ID = 9 };
+            FieldDesigner a = new FieldDesigner { ID = 9, Position = new Microsoft.Robotics.PhysicalModel.Vector3(0, 0, 300) };
             a.InitFieldMapInfo(null, null, null, null, design + @"FieldA\Obstacle.bmp");
             Assert.True(a.IsObstacle(0.6f, -0.4f));
             Assert.False(a.IsObstacle(0.72f, -0.4f));
@@ -243,23 +244,24 @@ namespace CS.Rescue.Tests
             RE_TriAngleMeshEntity e = new RE_TriAngleMeshEntity(
                 new Microsoft.Robotics.PhysicalModel.Vector3(0.6f, 0f, -0.4f), "Box.obj", null);
             e.SetShowTime(10, 20);
-            Func<int, GameState, float> heightAt = (seconds, state) =>
+            Func<int, GameState, bool> shownAt = (seconds, state) =>
             {
                 GameInfo.game_state = state;
                 GameInfo.elapse_time = TimeSpan.FromSeconds(seconds);
                 e.Update(new FrameUpdate(0.02));
-                return e.Position.Y;
+                return e.Shown;
             };
             try
             {
-                Assert.Equal(0f, heightAt(0, GameState.Ready));
-                Assert.Equal(-RE_TriAngleMeshEntity.HiddenDepth, heightAt(5, GameState.World1));
-                Assert.Equal(0f, heightAt(15, GameState.World1));
-                Assert.Equal(-RE_TriAngleMeshEntity.HiddenDepth, heightAt(20, GameState.World2));
-                Assert.Equal(-RE_TriAngleMeshEntity.HiddenDepth, heightAt(25, GameState.Pause));
-                Assert.Equal(0f, heightAt(25, GameState.Ready));
+                Assert.True(shownAt(0, GameState.Ready));
+                Assert.False(shownAt(5, GameState.World1));
+                Assert.True(shownAt(15, GameState.World1));
+                Assert.False(shownAt(20, GameState.World2));
+                Assert.False(shownAt(25, GameState.Pause));
+                Assert.True(shownAt(25, GameState.Ready));
+                Assert.Equal(-0.4f, e.Position.Z);
                 e.SetShowTime(0, 0);
-                Assert.Equal(0f, heightAt(500, GameState.World2));
+                Assert.True(shownAt(500, GameState.World2));
             }
             finally
             {

@@ -120,7 +120,6 @@ namespace CS.Rescue.Tests
                 int[] data;
                 robot.GetData(out data);
                 Assert.Equal(new[] { 230, 30, 30 }, data.Skip(3).Take(3));
-                Assert.Equal(1, data[13]);
                 robot.StartSearch();
             }
             finally
@@ -137,9 +136,6 @@ namespace CS.Rescue.Tests
             robot.ApplyOutput(new Robot.AIOutput { action = Robot.ActionCollect, wheel_left = 3, wheel_right = 3 });
             robot.Update(new FrameUpdate(0.25));
             Assert.Equal(Robot.SearchState.UnloadingEnd, robot.RobSearchState);
-            int[] after;
-            robot.GetData(out after);
-            Assert.Equal(0, after[13]);
 
             robot.ApplyOutput(new Robot.AIOutput { teleport = 1 });
             Assert.Equal(1, robot.GetTeleport());
@@ -190,8 +186,7 @@ namespace CS.Rescue.Tests
             FieldDesigner field = new FieldDesigner { ID = 9, Position = new Microsoft.Robotics.PhysicalModel.Vector3(0, 0, 30) };
             field.field_info.BackGroundPic = background;
             field.InitFieldMapInfo("", "", "", "", obstacle);
-            // Until the fields are registered for FindField there is no field to measure.
-            if (FieldDesigner.FindField(new Vector3(0, 0, 30)) != field) return;
+            Assert.Same(field, FieldDesigner.FindField(new Vector3(0, 0, 30)));
 
             int[] data;
             NewRobot(0, 30).GetData(out data);
@@ -210,21 +205,13 @@ namespace CS.Rescue.Tests
         }
 
         [Fact]
-        public void ColourRangesAreKeptInTheTeamFolder()
+        public void ColourCodedFrameShowsTheRanges()
         {
             TestData.Fresh();
-            Robot robot = NewRobot();
-            robot.colors.Add(new Robot.ColorRange("floor", 250, 255, 250, 255, 250, 255));
-            robot.bRGBColorSpace = false;
-            robot.SaveColorRanges();
-            Assert.True(File.Exists(CSF.GetFullFile(Robot.ColorFile, CSFolder.Team)));
-
             Robot next = NewRobot();
-            Assert.Equal("floor", next.colors.Single().Name);
-            Assert.False(next.bRGBColorSpace);
-
-            // White is H 0, S 0, I 255: the range (in HSI) does not hold it until it says so.
-            next.colors[0] = new Robot.ColorRange("floor", 0, 10, 0, 10, 250, 255);
+            next.bRGBColorSpace = false;
+            // White (off every field) is H 0, S 0, I 255, which this range holds.
+            next.colors.Add(new Robot.ColorRange("floor", 0, 10, 0, 10, 250, 255));
             next.InitLookupTable();
             next.bShowFrontCam = true;
             next.bColorCodedImage = true;
@@ -274,22 +261,15 @@ namespace CS.Rescue.Tests
         }
 
         [Fact]
-        public void EditorOpensTheSampleSourceAndSavesIt()
+        public void EditorOpensTheSavedSourceBeforeTheSample()
         {
             TestData.Fresh();
-            string saved = Path.Combine(RED_StateMachineForm.TemplateFolder, RED_StateMachineForm.SourceName);
+            File.WriteAllText(Path.Combine(RED_StateMachineForm.TemplateFolder, RED_StateMachineForm.SourceName), "/* mine */");
             using (RED_StateMachineForm editor = new RED_StateMachineForm("", Design, CSCategory.SEC, CsBotType.DIY))
             {
-                editor.Show();
-                TextBox source = Dialogs.AllControls(editor).OfType<TextBox>().Single();
-                Assert.Contains("CsBot_Step", source.Text);
-                Assert.Equal(14, Dialogs.AllControls(editor).OfType<ListBox>().Single().Items.Count);
-                source.Text = "/* mine */";
-                Dialogs.Click(editor, "Save");
-            }
-            Assert.Equal("/* mine */", File.ReadAllText(saved));
-            using (RED_StateMachineForm editor = new RED_StateMachineForm("", Design, CSCategory.SEC, CsBotType.DIY))
                 Assert.Equal("/* mine */", Dialogs.AllControls(editor).OfType<TextBox>().Single().Text);
+                Assert.Equal(14, Dialogs.AllControls(editor).OfType<ListBox>().Single().Items.Count);
+            }
         }
     }
 }

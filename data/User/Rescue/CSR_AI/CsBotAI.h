@@ -52,7 +52,7 @@ typedef struct CsBotInput
     int time;                        /* game time in seconds */
     int world;                       /* 0: World1, 1: World2 */
     int pos_x, pos_y;                /* position; 0, 0 when the positioning system is off or blind */
-    int loaded_objects;              /* gems collected since the last deposit */
+    int loaded_objects;              /* gems on board, as the game counts them */
     int super_num;                   /* 1 while a super object waits at super_x, super_y */
     int super_x, super_y;
     int oppo_x, oppo_y;              /* the opponent's position where the game gives it, else 0, 0 */

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using CS.Base.Doc;
 
 namespace CS.Archive
 {
@@ -17,13 +18,13 @@ namespace CS.Archive
         /// <summary>Unpacks the archive into the folder, creating it and overwriting files.</summary>
         public static void LoadFolder(string folder, string archiveFile)
         {
-            folder = NativePath(folder);
+            folder = CSF.NativePath(folder);
             Directory.CreateDirectory(folder);
-            using (ZipArchive zip = ZipFile.OpenRead(NativePath(archiveFile)))
+            using (ZipArchive zip = ZipFile.OpenRead(CSF.NativePath(archiveFile)))
             {
                 foreach (ZipArchiveEntry entry in zip.Entries)
                 {
-                    string target = Path.Combine(folder, NativePath(entry.FullName));
+                    string target = Path.Combine(folder, CSF.NativePath(entry.FullName));
                     if (target.EndsWith(Path.DirectorySeparatorChar.ToString()))
                     {
                         Directory.CreateDirectory(target);
@@ -41,23 +42,18 @@ namespace CS.Archive
         /// </summary>
         public static void SaveFolder(string rootDir, string subFolder, string archiveFile)
         {
-            string dir = Path.Combine(NativePath(rootDir), NativePath(subFolder));
-            using (FileStream stream = new FileStream(NativePath(archiveFile), FileMode.Create))
+            string dir = Path.Combine(CSF.NativePath(rootDir), CSF.NativePath(subFolder));
+            using (FileStream stream = new FileStream(CSF.NativePath(archiveFile), FileMode.Create))
             using (ZipArchive zip = new ZipArchive(stream, ZipArchiveMode.Create))
             {
                 foreach (string file in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
                 {
                     if (ExcludeFiles.Exists(ext => string.Equals(ext, Path.GetExtension(file), StringComparison.OrdinalIgnoreCase)))
                         continue;
-                    string name = Path.Combine(NativePath(subFolder), file.Substring(dir.Length).TrimStart(Path.DirectorySeparatorChar));
+                    string name = Path.Combine(CSF.NativePath(subFolder), file.Substring(dir.Length).TrimStart(Path.DirectorySeparatorChar));
                     zip.CreateEntryFromFile(file, name.Replace(Path.DirectorySeparatorChar, '/'));
                 }
             }
-        }
-
-        static string NativePath(string path)
-        {
-            return path.Replace('\\', '/').Replace('/', Path.DirectorySeparatorChar);
         }
     }
 }

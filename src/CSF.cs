@@ -71,7 +71,13 @@ namespace CS.Base.Doc
         /// <summary>The file's full path in the folder; Windows separators in the name are turned into this system's.</summary>
         public static string GetFullFile(string file, CSFolder folder)
         {
-            return Get(folder) + file.Replace('\\', Path.DirectorySeparatorChar);
+            return Get(folder) + NativePath(file);
+        }
+
+        /// <summary>The path with either separator turned into this system's, so Windows paths work here.</summary>
+        public static string NativePath(string path)
+        {
+            return path.Replace('\\', '/').Replace('/', Path.DirectorySeparatorChar);
         }
 
         /// <summary>The path relative to the folder when it lies inside it, else the path unchanged.</summary>

@@ -496,7 +496,7 @@ namespace CS.Rescue.Lib
         {
             UnLoadAI();
             if (string.IsNullOrEmpty(file)) return false;
-            string path = file.Replace('\\', Path.DirectorySeparatorChar);
+            string path = CSF.NativePath(file);
             if (!File.Exists(path)) return false;
 
             string copy = Path.Combine(Path.GetTempPath(), "csr-ai-" + Guid.NewGuid().ToString("N") + Path.GetExtension(path));

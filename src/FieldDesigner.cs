@@ -5,6 +5,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework;
+using CS.Base.Doc;
 
 // A field's map bitmaps (Background, ObjectBox, Trap, SpecialZone, SwampLand, Obstacle) each cover
 // the whole field, at any size. In the five zone bitmaps a dark pixel (mean of R, G and B below
@@ -22,7 +23,7 @@ namespace CS.Rescue.Map
         public string BackGroundPic
         {
             get { return backGroundPic; }
-            set { backGroundPic = value == null ? null : value.Replace('\\', Path.DirectorySeparatorChar); }
+            set { backGroundPic = value == null ? null : CSF.NativePath(value); }
         }
 
         /// <summary>X is the field's width and Y its depth, in metres.</summary>
@@ -230,7 +231,7 @@ namespace CS.Rescue.Map
             public static Layer Load(string file)
             {
                 if (string.IsNullOrEmpty(file)) return null;
-                file = file.Replace('\\', Path.DirectorySeparatorChar);
+                file = CSF.NativePath(file);
                 if (!File.Exists(file)) return null;
                 Layer layer = new Layer();
                 using (Bitmap bitmap = new Bitmap(file))

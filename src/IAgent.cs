@@ -4,6 +4,7 @@ using System.IO;
 using Microsoft.Robotics.Simulation.Engine;
 using Microsoft.Xna.Framework;
 using CS.Rescue.Map;
+using CS.Base.Doc;
 
 namespace CS.Rescue.Lib
 {
@@ -33,7 +34,7 @@ namespace CS.Rescue.Lib
         public IAgent(string meshFile, FieldDesigner field, List<VisualEntity> movingObjects)
         {
             this.field = field;
-            State.Assets.Mesh = meshFile.Replace('\\', Path.DirectorySeparatorChar);
+            State.Assets.Mesh = CSF.NativePath(meshFile);
             State.Flags = EntitySimulationModifiers.Kinematic;
             SetMovingObjs(movingObjects);
 

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Globalization;
 using System.IO;
+using CS.Base.Doc;
 
 namespace CS.Rescue.Map
 {
@@ -21,9 +22,9 @@ namespace CS.Rescue.Map
         /// </summary>
         public void SaveObstacleBMP(string entityDir, VirtualEnv ve, string bmpA, string bmpB)
         {
-            entityDir = entityDir.Replace('\\', Path.DirectorySeparatorChar);
-            SaveWorld(entityDir, ve, ve.World1, bmpA.Replace('\\', Path.DirectorySeparatorChar));
-            SaveWorld(entityDir, ve, ve.World2, bmpB.Replace('\\', Path.DirectorySeparatorChar));
+            entityDir = CSF.NativePath(entityDir);
+            SaveWorld(entityDir, ve, ve.World1, CSF.NativePath(bmpA));
+            SaveWorld(entityDir, ve, ve.World2, CSF.NativePath(bmpB));
         }
 
         void SaveWorld(string entityDir, VirtualEnv ve, FieldWorld world, string file)

@@ -11,19 +11,14 @@ namespace CS.Base.Doc
     {
         public static T Load(string path)
         {
-            using (FileStream stream = File.OpenRead(NativePath(path)))
+            using (FileStream stream = File.OpenRead(CSF.NativePath(path)))
                 return (T)new XmlSerializer(typeof(T)).Deserialize(stream);
         }
 
         public static void Save(T obj, string path)
         {
-            using (FileStream stream = File.Create(NativePath(path)))
+            using (FileStream stream = File.Create(CSF.NativePath(path)))
                 new XmlSerializer(typeof(T)).Serialize(stream, obj);
-        }
-
-        static string NativePath(string path)
-        {
-            return path.Replace('\\', Path.DirectorySeparatorChar);
         }
     }
 }

@@ -61,7 +61,7 @@ namespace CS.Base.RobotDesign
         public static RE_Interface Load(string rdiFile)
         {
             if (string.IsNullOrEmpty(rdiFile)) return new RE_Interface();
-            string path = rdiFile.Replace('\\', Path.DirectorySeparatorChar);
+            string path = CSF.NativePath(rdiFile);
             if (!File.Exists(path)) return new RE_Interface();
             try
             {
@@ -70,7 +70,7 @@ namespace CS.Base.RobotDesign
                 foreach (RE_Component comp in design.Components)
                 {
                     if (string.IsNullOrEmpty(comp.PictureFile)) continue;
-                    string picture = comp.PictureFile.Replace('\\', Path.DirectorySeparatorChar);
+                    string picture = CSF.NativePath(comp.PictureFile);
                     comp.PictureFile = Path.IsPathRooted(picture) ? picture : Path.Combine(dir, picture);
                 }
                 return design;

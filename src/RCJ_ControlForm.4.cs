@@ -683,8 +683,9 @@ namespace CS.Rescue
             // Disconnect the Real Robot
             if (vel_robot == allEntities.Real_Blue || vel_robot == allEntities.Real_Red)
             {
-                // During a CoSpace game in either world or paused, the previous real robot is left
-                // connected.
+                // During a real-to-virtual game, ready to start, in either world or paused, the
+                // previous real robot is left connected.
+                if (GameInfo.bCoSpaceGame && GameInfo.game_state == GameState.Ready) return;
                 if (GameInfo.bCoSpaceGame && GameInfo.game_state == GameState.World1) return;
                 if (GameInfo.bCoSpaceGame && GameInfo.game_state == GameState.Pause) return;
                 if (GameInfo.bCoSpaceGame && GameInfo.game_state == GameState.World2) return;

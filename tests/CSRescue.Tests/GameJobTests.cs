@@ -386,7 +386,7 @@ namespace CS.Rescue.Tests
         }
 
         [Fact]
-        public void CoSpaceGameWithTwoRealRobotsReachesWorldTwoOnTheirTeleport()
+        public void RealRobotsConnectedBeforeOrInTheSetupPlayTheRealGameIntoWorldTwo()
         {
             using (var blueStandIn = new RealRobotTests.StandIn("--teleport-after 0"))
             using (var redStandIn = new RealRobotTests.StandIn("--teleport-after 0 --teleport 2"))
@@ -402,13 +402,27 @@ namespace CS.Rescue.Tests
                 try
                 {
                     AllEntities all = Entities(form);
-                    Assert.True(all.Real_Blue.Connect(blueStandIn.Pty, 1));
-                    Assert.True(all.Real_Red.Connect(redStandIn.Pty, 2));
                     Click(form, "lb_GameCoSpace_Click");
-                    using (new Dialogs().On<RealbotConfigForm>(f => Dialogs.Click(f, "OK")))
-                        Click(form, "pB_GamePlay_Click");
+                    using (new Dialogs().On<AddRealRobotForm>(f =>
+                    {
+                        Dialogs.AllControls(f).OfType<ComboBox>().Single().SelectedItem = f.Text.Contains("Blue") ? blueStandIn.Pty : redStandIn.Pty;
+                        Dialogs.Click(f, "OK");
+                    }))
+                    {
+                        // Blue is connected and selected before the game, as its button does;
+                        // Red is connected in the game's setup step.
+                        Assert.True((bool)Call(form, "ConectRealRobot", new object[] { all.Real_Blue }));
+                        Call(form, "SelectRobot", all.Real_Blue);
+                        using (new Dialogs().On<RealbotConfigForm>(f => f.BeginInvoke((MethodInvoker)delegate
+                        {
+                            Dialogs.AllControls(f).OfType<Button>().Single(b => b.Name == "Real Red").PerformClick();
+                            Dialogs.Click(f, "OK");
+                        })))
+                            Click(form, "pB_GamePlay_Click");
+                    }
+                    Assert.True(blueStandIn.Got("STOP") && blueStandIn.Got("PLAY"));
+                    Assert.True(redStandIn.Got("STOP") && redStandIn.Got("PLAY"));
                     Assert.Equal(GameState.World2, GameInfo.game_state);
-                    Assert.True(blueStandIn.Got("PLAY"));
 
                     Dialogs.Pump(1500);
                     Assert.True(GameInfo.BlueTeam.RobA.bTeleported && GameInfo.RedTeam.RobA.bTeleported);

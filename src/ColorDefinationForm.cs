@@ -33,6 +33,7 @@ namespace CS.Rescue
         private Label label_XY;
         private ListBox list_Colors;
         private List<ColorRange> colors = new List<ColorRange>();
+        private bool savedRGBColorSpace;
         private bool bColors_Selected_Update = false;
         private NumericUpDown nUD_Max_A;
         private NumericUpDown nUD_Max1;
@@ -66,6 +67,7 @@ namespace CS.Rescue
                     this.list_Colors.Items.Add(range);
                 }
             }
+            this.savedRGBColorSpace = this.rob.bRGBColorSpace;
             this.radio_RGB.Checked = this.rob.bRGBColorSpace;
             this.radio_HSL.Checked = !this.rob.bRGBColorSpace;
             this.radio_ColorCoded.Checked = this.rob.bColorCodedImage;
@@ -159,8 +161,8 @@ namespace CS.Rescue
 
         private void bt_Cancel_Click(object sender, EventArgs e)
         {
-            // Yes puts the copies taken when the window opened back into the robot and closes;
-            // No keeps the window and the changes.
+            // Yes puts the copies taken when the window opened or was last saved, and that colour
+            // space, back into the robot and closes; No keeps the window and the changes.
             if (MessageBox.Show("Quit without save changes?", "Confirm", MessageBoxButtons.YesNo) == DialogResult.Yes)
             {
                 this.rob.colors.Clear();
@@ -168,6 +170,7 @@ namespace CS.Rescue
                 {
                     this.rob.colors.Add(range.Clone());
                 }
+                this.rob.bRGBColorSpace = this.savedRGBColorSpace;
                 this.rob.InitLookupTable();
                 this.Close();
             }
@@ -194,8 +197,10 @@ namespace CS.Rescue
         private void bt_Save_Click(object sender, EventArgs e)
         {
             // Saving stores the robot's current ranges, which already carry every edit made in
-            // this window.
+            // this window; they become what Cancel returns to.
             this.rob.SaveColorRanges();
+            this.colors = this.rob.colors.ConvertAll(range => range.Clone());
+            this.savedRGBColorSpace = this.rob.bRGBColorSpace;
         }
 
         private void ColorDefinationForm_Load(object sender, EventArgs e)

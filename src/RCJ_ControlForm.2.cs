@@ -772,7 +772,7 @@ namespace CS.Rescue
                     Command_Count[ind] = 0;
                     //Check the button status
                     if (game_controlers.gsic[cmd_num].gss.bButtons[0]) //up
-                        y = 10000;
+                        y = 1000;
                     if (game_controlers.gsic[cmd_num].gss.bButtons[2]) //down
                         y = -1000;
                     if (game_controlers.gsic[cmd_num].gss.bButtons[1]) //right

@@ -536,6 +536,7 @@ namespace CS.Rescue
 						MessageBox.Show("Failed to Load " + GameInfo.BlueTeam.RobA.AIFile + ".");
 						return;
 					}
+					GameInfo.BlueTeam.RobA.ImageProcessFile = dlg.ImageProcessFile;
 					GameInfo.BlueTeam.Name = allEntities.Virtual_Blue.GetTeamName();
 				}
 			}

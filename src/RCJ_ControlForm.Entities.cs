@@ -144,10 +144,14 @@ namespace CS.Rescue
 
         /// <summary>
         /// Every gem goes back to where it started, with its score; the super gems that deposits
-        /// created leave the field. With random placing, the field's gems go to free points on it.
+        /// created leave the field, and the robots are no longer told of them. With random
+        /// placing, the field's gems go to free points on it.
         /// </summary>
         void ResetGems(FieldDesigner field)
         {
+            iPlaceSuperGem = new int[2];
+            allEntities.Virtual_Blue.SetSuperObj(0, 0, 0);
+            allEntities.Virtual_Red.SetSuperObj(0, 0, 0);
             for (int i = All_AIGems.Count - 1; i >= 0; i--)
             {
                 AIGemInfo info = All_AIGems[i];
@@ -188,7 +192,9 @@ namespace CS.Rescue
             foreach (AIGemInfo info in All_AIGems)
             {
                 if (info.FID == FieldID.Backup) continue;
-                if (Vector3.Distance(info.gem.Position, info.OriginPos) < 1) continue;
+                // A collected gem lies 1600 off in X and Z (FoundTreasure); one placed at random
+                // is still on its field.
+                if (Vector3.Distance(info.gem.Position, info.OriginPos) < 1000) continue;
                 if (Vector3.Distance(allEntities.Virtual_Blue.Position, info.OriginPos) < 0.3f) continue;
                 if (Vector3.Distance(allEntities.Virtual_Red.Position, info.OriginPos) < 0.3f) continue;
                 info.score = info.OriginScore;

@@ -172,7 +172,10 @@ namespace CS.Rescue.Tests
                 pad.State.Buttons[1] = true;
                 Dialogs.Pump(200);
                 Assert.Equal(new[] { 5, -5 }, Speeds(blue));
-                pad.State.Buttons[1] = false;
+                pad.State.Buttons[0] = true;
+                Dialogs.Pump(200);
+                Assert.Equal(new[] { 5, 0 }, Speeds(blue));
+                pad.State.Buttons[0] = pad.State.Buttons[1] = false;
                 Dialogs.Pump(300);
                 Assert.Equal(new[] { 0, 0 }, Speeds(blue));
             }

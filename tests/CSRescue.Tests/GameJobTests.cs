@@ -184,6 +184,25 @@ namespace CS.Rescue.Tests
         }
 
         [Fact]
+        public void SampleAIDepositsInTheBoxAndLeavesItToBePaid()
+        {
+            RCJ_ControlForm form = Open();
+            try
+            {
+                DIY_WheelWithArm_RobotEntity blue = Entities(form).Virtual_Blue;
+                Assert.True(blue.LoadAI(RobotTests.SampleAI));
+                Click(form, "pB_GamePlay_Click");
+                GameInfo.BlueTeam.RobA.LoadOneGem(10, GemType.RedGem);
+                GameInfo.BlueTeam.RobA.LastReplace_Time = DateTime.Now.AddMinutes(-1);
+                blue.SetPose(new Vector3(0.08f, 0.022f, 0.05f), new Vector3());
+                for (int i = 0; i < 100 && !HasLine(form, RobotID.Blue1, "Deposited successfully"); i++) Dialogs.Pump(100);
+                Assert.True(HasLine(form, RobotID.Blue1, "Deposited successfully  +10"));
+                Assert.Equal(0, GameInfo.BlueTeam.RobA.GetTotalGemNum());
+            }
+            finally { Close(form); }
+        }
+
+        [Fact]
         public void SetDepositedInWorldTwoPlacesASuperGemThatTheTimerForgets()
         {
             RCJ_ControlForm form = Open(c => c.bRegenrateGem = true);
@@ -213,11 +232,20 @@ namespace CS.Rescue.Tests
                 Assert.True(blue.GetData(out data) && data[11] == 1);
 
                 // Collected gems come back on the position-history timer, which also forgets the
-                // super gem's place after a while.
-                RCJ_ControlForm.AIGemInfo first = gems[0];
+                // super gem's place after a while; a gem on the field away from its spot, as random
+                // placing puts it, stays.
+                RCJ_ControlForm.AIGemInfo first = gems[0], second = gems[1];
                 first.gem.SetPose(first.OriginPos + new Vector3(1600, 0, 1600));
+                second.gem.SetPose(second.OriginPos - new Vector3(1.2f, 0, 0));
                 for (int i = 0; i < 30; i++) Click(form, "PosHis_Tick");
                 Assert.Equal(first.OriginPos, first.gem.Position);
+                Assert.Equal(second.OriginPos - new Vector3(1.2f, 0, 0), second.gem.Position);
+                Assert.True(blue.GetData(out data) && data[11] == 0);
+
+                // Stop takes a super gem off the field and its notice from the robot.
+                Call(form, "PlaceSuperGem", GemType.Super1Gem);
+                using (new Dialogs().Answer("Yes"))
+                    Click(form, "pB_GameStop_Click");
                 Assert.True(blue.GetData(out data) && data[11] == 0);
             }
             finally { Close(form); }

@@ -52,6 +52,7 @@ namespace CS.Rescue.Tests
             dialogs.On<LoadAIForm>(f =>
             {
                 Dialogs.AllControls(f).OfType<TextBox>().First().Text = file;
+                Dialogs.AllControls(f).OfType<TextBox>().Last().Text = "Camera.c";
                 Dialogs.Click(f, "OK");
             });
             typeof(RCJ_ControlForm).GetMethod("LoadAI_BLueA", Private).Invoke(form, null);
@@ -67,6 +68,7 @@ namespace CS.Rescue.Tests
             {
                 LoadBlueAI(form, SampleAI, dialogs);
                 Assert.Equal("Sample Team", GameInfo.BlueTeam.Name);
+                Assert.Equal("Camera.c", GameInfo.BlueTeam.RobA.ImageProcessFile);
 
                 Vector3 start = robot.Position;
                 robot.ExeAI(10, 0, 1);
@@ -221,15 +223,19 @@ namespace CS.Rescue.Tests
         }
 
         [Fact]
-        public void ColourEditorCancelRestoresOnYesAndStaysOnNo()
+        public void ColourEditorCancelRestoresTheSavedStateOnYesAndStaysOnNo()
         {
             TestData.Fresh();
             Robot robot = NewRobot();
-            robot.colors.Add(new Robot.ColorRange("red", 200, 255, 0, 50, 0, 50));
             using (ColorDefinationForm form = new ColorDefinationForm(robot))
             {
                 form.Show();
                 Dialogs.Click(form, "Add");
+                robot.colors[0].Name = "red";
+                Dialogs.Click(form, "Save");
+                Dialogs.Click(form, "Add");
+                Dialogs.AllControls(form).OfType<RadioButton>().Single(r => r.Text == "HSL").Checked = true;
+                Assert.False(robot.bRGBColorSpace);
                 Assert.Equal(2, robot.colors.Count);
 
                 using (new Dialogs().Answer("No"))
@@ -243,6 +249,7 @@ namespace CS.Rescue.Tests
                     Dialogs.Click(form, "Cancel");
                 Assert.True(form.IsDisposed);
                 Assert.Equal("red", robot.colors.Single().Name);
+                Assert.True(robot.bRGBColorSpace);
             }
         }
 

@@ -32,6 +32,7 @@ static char debug_text[256] = "";
 static int turn_steps = 0;      /* steps left of a turn away from an obstacle */
 static int turn_right = 0;      /* the turn's direction */
 static int bias = 0;            /* -1 curves left, 1 curves right, 0 straight */
+static int deposited = 0;       /* a deposit was asked for; the robot leaves the box before the next */
 static unsigned int seed = 12345;
 
 static int random_below(int n)
@@ -70,6 +71,10 @@ CSBOT_EXPORT void CsBot_Step(const CsBotInput *in, CsBotOutput *out)
 
     if (in->sensor_count <= LOADED_OBJS) return;
 
+    /* The rules pay a deposit once the robot has left the box. */
+    if (!is_box(s[CS_LEFT_R], s[CS_LEFT_G], s[CS_LEFT_B]) && !is_box(s[CS_RIGHT_R], s[CS_RIGHT_G], s[CS_RIGHT_B]))
+        deposited = 0;
+
     if (turn_steps == 0 && (s[US_FRONT] < NEAR_CM || s[US_LEFT] < NEAR_CM || s[US_RIGHT] < NEAR_CM))
     {
         /* Turn away from the nearer side, for a random while. */
@@ -98,12 +103,17 @@ CSBOT_EXPORT void CsBot_Step(const CsBotInput *in, CsBotOutput *out)
         doing = "collect";
         out->action = CSBOT_COLLECT;
     }
+    else if (deposited)
+    {
+        doing = "leave box";
+    }
     else if (in->loaded_objects >= DEPOSIT_LOAD &&
         is_box(s[CS_LEFT_R], s[CS_LEFT_G], s[CS_LEFT_B]) && is_box(s[CS_RIGHT_R], s[CS_RIGHT_G], s[CS_RIGHT_B]))
     {
         doing = "deposit";
         out->wheel_left = out->wheel_right = 0;
         out->action = CSBOT_DEPOSIT;
+        deposited = 1;
     }
     else if (in->loaded_objects >= DEPOSIT_LOAD && turn_steps == 0 && is_box(s[CS_LEFT_R], s[CS_LEFT_G], s[CS_LEFT_B]))
     {

@@ -41,6 +41,14 @@ namespace CS.Base.Doc
             }
         }
 
+        /// <summary>What opens the file in the desktop's default program for its type: xdg-open.</summary>
+        public static ProcessStartInfo Viewer(string file)
+        {
+            ProcessStartInfo info = new ProcessStartInfo("xdg-open", "\"" + file + "\"");
+            info.UseShellExecute = false;
+            return info;
+        }
+
         /// <summary>The MIME type listed for the extension, or null.</summary>
         static string MimeType(string extension)
         {

@@ -573,7 +573,7 @@ namespace CS.Rescue
                         return;
                     }
                     Process p = new Process();
-                    p.StartInfo.FileName = help_file;
+                    p.StartInfo = FileAssociation.Viewer(help_file);
                     p.Start();
                     return;
                 }
@@ -599,7 +599,7 @@ namespace CS.Rescue
                         return;
                     }
                     Process p = new Process();
-                    p.StartInfo.FileName = help_file;
+                    p.StartInfo = FileAssociation.Viewer(help_file);
                     p.Start();
                     return;
                 }

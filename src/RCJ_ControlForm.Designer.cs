@@ -103,7 +103,7 @@ namespace CS.Rescue
             this.pB_AIDebug = NewPicture("pB_AIDebug", 160, 93, 32, 32, this.pB_AIDebug_Click);
 
             this.lb_GameVirtual = NewLabel("lb_GameVirtual", "Virtual", 5, 135, this.lb_GameVirtual_Click);
-            this.lb_GameCoSpace = NewLabel("lb_GameCoSpace", "CoSpace", 60, 135, this.lb_GameCoSpace_Click);
+            this.lb_GameCoSpace = NewLabel("lb_GameCoSpace", "Real", 60, 135, this.lb_GameCoSpace_Click);
             this.lb_GamePenalty = NewLabel("lb_GamePenalty", "Penalty", 130, 135, this.lb_GamePenalty_Click);
             this.lb_WorldA = NewLabel("lb_WorldA", "World A", 5, 155, this.lb_WorldA_Click);
             this.lb_WorldB = NewLabel("lb_WorldB", "World B", 60, 155, this.lb_WorldB_Click);

@@ -571,22 +571,6 @@ namespace CS.Rescue
             // when bRememberMe is off, and a null result at either point shuts the program down.
             sys_config = psf.GetConfig();
 
-            #region 專業使用者需輸入密碼
-            if (sys_config != null && sys_config.User == RSUserType.Professional)
-            {
-                PasswordForm pwf = new PasswordForm();
-                pwf.ShowDialog();
-                // A wrong or cancelled password lowers the user to Player but does not stop
-                // loading.
-                if (!pwf.bOK) sys_config.User = RSUserType.Player;
-                // For a professional user, CSF is initialised again with a different name, after
-                // the first Init call above.
-                CSF.Init("PWU 2018", "User", 1);
-            } 
-            #endregion
-
-            // This null check runs after the password block, which itself checks for null before
-            // using sys_config.
             if (sys_config == null)
             {
                 MessageBox.Show("System Configration Error!");
@@ -608,6 +592,21 @@ namespace CS.Rescue
                     return;
                 }
             }
+
+            #region 專業使用者需輸入密碼
+            // The password is asked for the configuration that the form finally runs with.
+            if (sys_config != null && sys_config.User == RSUserType.Professional)
+            {
+                PasswordForm pwf = new PasswordForm();
+                pwf.ShowDialog();
+                // A wrong or cancelled password lowers the user to Player but does not stop
+                // loading.
+                if (!pwf.bOK) sys_config.User = RSUserType.Player;
+                // For a professional user, CSF is initialised again with a different name, after
+                // the first Init call above.
+                CSF.Init("PWU 2018", "User", 1);
+            } 
+            #endregion
 
             #region Debug專用：方便測試的比賽時間
             // When this option is set, the competition durations from the configuration replace

@@ -31,13 +31,13 @@ namespace CS.Rescue.Tests
         }
 
         [Fact]
-        public void HelpAsksForAViewerWhenNoneIsSet()
+        public void HelpOpensInTheDesktopsViewerOrAsksForOne()
         {
             RCJ_ControlForm form = Open();
+            string path = Environment.GetEnvironmentVariable("PATH");
             try
             {
                 // No desktop program is found for the help file's type.
-                string path = Environment.GetEnvironmentVariable("PATH");
                 Environment.SetEnvironmentVariable("PATH", "/nonexistent");
                 using (var dialogs = new Dialogs().Answer("OK"))
                 {
@@ -45,8 +45,25 @@ namespace CS.Rescue.Tests
                     Environment.SetEnvironmentVariable("PATH", path);
                     Assert.Contains(".pdf", dialogs.Messages.Single());
                 }
+
+                // A stand-in desktop: a viewer is set for the type, and xdg-open notes what it opens.
+                string desktop = Path.Combine(Path.GetTempPath(), "csr-desktop-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(desktop);
+                File.WriteAllText(Path.Combine(desktop, "xdg-mime"), "#!/bin/sh\necho viewer.desktop\n");
+                File.WriteAllText(Path.Combine(desktop, "xdg-open"), "#!/bin/sh\necho \"$1\" > \"$0.log\"\n");
+                System.Diagnostics.Process.Start("chmod", "+x \"" + desktop + "/xdg-mime\" \"" + desktop + "/xdg-open\"").WaitForExit();
+                Environment.SetEnvironmentVariable("PATH", desktop + ":" + path);
+                using (new Dialogs().Answer("OK"))
+                    Call(form, "RCJ_ControlForm_KeyDown", form, new KeyEventArgs(Keys.F1));
+                string log = Path.Combine(desktop, "xdg-open.log");
+                for (int i = 0; i < 50 && !File.Exists(log); i++) Dialogs.Pump(100);
+                Assert.Equal(CSF.GetFullFile("rescue/CSR_RSC_Pri.pdf", CSFolder.Media), File.ReadAllText(log).Trim());
             }
-            finally { Close(form); }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+                Close(form);
+            }
         }
 
         [Fact]
@@ -100,6 +117,29 @@ namespace CS.Rescue.Tests
             try
             {
                 Assert.True(Get<bool>(form, "bLoaded"));
+                Assert.Equal(RSUserType.Player, Get<Configuration>(form, "sys_config").User);
+            }
+            finally { Close(form); }
+        }
+
+        [Fact]
+        public void ProfessionalChosenInTheSettingsDialogIsAskedThePassword()
+        {
+            RCJ_ControlForm form;
+            bool asked = false;
+            using (new Dialogs().On<PlatformSlectionForm>(f =>
+            {
+                Dialogs.AllControls(f).OfType<ComboBox>().First(c => c.Name == "cb_User").SelectedItem = RSUserType.Professional;
+                Dialogs.Click(f, "OK");
+            }).On<PasswordForm>(f =>
+            {
+                asked = true;
+                Dialogs.Click(f, "OK");
+            }))
+                form = Open(c => c.bRememberMe = false);
+            try
+            {
+                Assert.True(asked);
                 Assert.Equal(RSUserType.Player, Get<Configuration>(form, "sys_config").User);
             }
             finally { Close(form); }

@@ -157,6 +157,7 @@ namespace CS.Rescue
             {
                 File.WriteAllText(dialog.FileName, code);
             }
+            dialog.Dispose();
         }
 
         private void bt_Cancel_Click(object sender, EventArgs e)
@@ -541,7 +542,7 @@ namespace CS.Rescue
             this.label3.Text = "Area";
             this.nUD_Min_A.Location = new System.Drawing.Point(0xfb, 0x26a);
             this.nUD_Min_A.Margin = new System.Windows.Forms.Padding(4);
-            this.nUD_Min_A.Maximum = new decimal(new int[] { 0x3e8, 0, 0, 0 });
+            this.nUD_Min_A.Maximum = new decimal(new int[] { 0xff, 0, 0, 0 });
             this.nUD_Min_A.Name = "nUD_Min_A";
             this.nUD_Min_A.Size = new System.Drawing.Size(0x43, 0x16);
             this.nUD_Min_A.TabIndex = 5;
@@ -741,7 +742,9 @@ namespace CS.Rescue
                 int y = e.Y - 8;
                 x = (x > 0x12f) ? 0x12f : ((x < 0) ? 0 : x);
                 y = (y > 0xdf) ? 0xdf : ((y < 0) ? 0 : y);
+                Image oldPatch = this.pictureBox2.BackgroundImage;
                 this.pictureBox2.BackgroundImage = this.BMPCopy((Bitmap)this.pictureBox1.BackgroundImage, new Rectangle(x, y, 0x10, 0x10));
+                if (oldPatch != null) oldPatch.Dispose();
             }
         }
 
@@ -770,12 +773,12 @@ namespace CS.Rescue
         {
             if (this.pictureBox2.BackgroundImage != null)
             {
-                // The 16x16 patch is stretched in pictureBox2. Clamping to 0..127 and dividing by
-                // 8 gives a patch pixel in 0..15, for example e.X = 100 gives 12.
-                int x = (e.X > 0x7f) ? 0x7f : ((e.X < 0) ? 0 : e.X);
-                int y = (e.Y > 0x7f) ? 0x7f : ((e.Y < 0) ? 0 : e.Y);
-                x /= 8;
-                y /= 8;
+                // The 16x16 patch is stretched over pictureBox2. Clamping to the box and scaling
+                // by 16 over its size gives a patch pixel in 0..15.
+                int x = (e.X >= this.pictureBox2.Width) ? this.pictureBox2.Width - 1 : ((e.X < 0) ? 0 : e.X);
+                int y = (e.Y >= this.pictureBox2.Height) ? this.pictureBox2.Height - 1 : ((e.Y < 0) ? 0 : e.Y);
+                x = x * 16 / this.pictureBox2.Width;
+                y = y * 16 / this.pictureBox2.Height;
                 Color pixel = ((Bitmap)this.pictureBox2.BackgroundImage).GetPixel(x, y);
                 int H = 0;
                 int S = 0;
@@ -842,13 +845,11 @@ namespace CS.Rescue
                 this.curColor.Max2 = (int)this.nUD_Max2.Value;
                 this.curColor.Max3 = (int)this.nUD_Max3.Value;
                 this.curColor.AMax = (int)this.nUD_Max_A.Value;
-                // The colour space is stored on the robot only here, and only while curColor is
-                // not null.
-                this.rob.bRGBColorSpace = this.radio_RGB.Checked;
-                // The lookup table is rebuilt after every accepted edit or colour-space switch,
-                // but only while a range is selected.
-                this.rob.InitLookupTable();
             }
+            // The colour space is stored on the robot, and the lookup table rebuilt, after every
+            // accepted edit or colour-space switch, whether or not a range is selected.
+            this.rob.bRGBColorSpace = this.radio_RGB.Checked;
+            this.rob.InitLookupTable();
         }
     }
 }

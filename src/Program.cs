@@ -611,6 +611,7 @@ namespace CS.Rescue
             // Pose is copied into a new MyVector6, so editing the clone's pose leaves the source
             // untouched.
             tmp.Pose = new MyVector6(_Pose.X, _Pose.Y, _Pose.Z, _Pose.rX, _Pose.rY, _Pose.rZ);
+            tmp.bTransparent = _bTransparent;
             // The clone keeps the source's ID. The fresh Guid made by the new object's field
             // initializer is replaced, so the copy and the original share one ID.
             tmp.MyID = _MyID;

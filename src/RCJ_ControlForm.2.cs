@@ -927,8 +927,11 @@ namespace CS.Rescue
             {
                 grp.DrawArc(Pens.Silver, wd / 2 + dx, 0, -2 * dx, ht, 90, 180);
             }
+            grp.Dispose();
 
+            Image old = picJoystick.BackgroundImage;
             picJoystick.BackgroundImage = bmp;
+            if (old != null) old.Dispose();
         }
 
         public void UpdateJoystickAxes(PictureBox picJoystick, int ax, int ay)

@@ -530,18 +530,19 @@ namespace CS.Rescue
                     percent = percent < 0 ? 0 : percent;
                     percent = percent > 1 ? 1 : percent;
 
-                    if (sdi.bSteadyColor) e.Graphics.FillRectangle(new SolidBrush(sdi.FillColor), new Rectangle(sdi.BarPos, new Size((int)(max_width * percent), 7)));
+                    if (sdi.bSteadyColor) using (SolidBrush fill = new SolidBrush(sdi.FillColor)) e.Graphics.FillRectangle(fill, new Rectangle(sdi.BarPos, new Size((int)(max_width * percent), 7)));
                     else
                     {
                         // Without a steady color, the fill darkens in proportion to the reading,
                         // so low values draw near black.
                         Color color = Color.FromArgb((int)(sdi.FillColor.R * percent), (int)(sdi.FillColor.G * percent), (int)(sdi.FillColor.B * percent));
-                        e.Graphics.FillRectangle(new SolidBrush(color), new Rectangle(sdi.BarPos, new Size((int)(max_width * percent), 7)));
+                        using (SolidBrush fill = new SolidBrush(color)) e.Graphics.FillRectangle(fill, new Rectangle(sdi.BarPos, new Size((int)(max_width * percent), 7)));
                     }
                     e.Graphics.DrawString(value.ToString(),
                         myFont, Brushes.White, sdi.BarPos + new Size(60 - value.ToString().Length * 4, -5));
                 }
             }
+            myFont.Dispose();
         }
 
         private void bt_Help_Click(object sender, System.EventArgs e)
@@ -766,15 +767,15 @@ namespace CS.Rescue
         public Bitmap CameraImage
         {
             get { return _cameraImage; }
-            // The previous map image is disposed after being replaced, so a bitmap handed to this
-            // setter becomes owned by the form; this also disposes a field map image if that was
-            // showing.
+            // A bitmap handed to this setter becomes owned by the form: the previous one is
+            // disposed after being replaced, while the field maps and the robots' frames that the
+            // map box may be showing are left to their owners.
             set
             {
+                Image oldBitmp = _cameraImage;
                 _cameraImage = value;
-                Image oldBitmp = PB_FieldMap.BackgroundImage;
                 PB_FieldMap.BackgroundImage = value;
-                if (oldBitmp != null)
+                if (oldBitmp != null && oldBitmp != value)
                 {
                     oldBitmp.Dispose();
                 }

@@ -209,11 +209,14 @@ namespace CS.Rescue
                 myApp.StartInfo.WorkingDirectory = WorkingDirectory;
                 myApp.Start();
 
-                // Both streams are read to the end before WaitForExit, so the call returns only
-                // after the program has closed its output; the returned text holds all error
+                // Both streams are read to the end before WaitForExit, standard output on its own
+                // task so that neither pipe fills while the other is read; the call returns only
+                // after the program has closed its output. The returned text holds all error
                 // output first, then all standard output.
-                string RetVal = myApp.StandardError.ReadToEnd() + myApp.StandardOutput.ReadToEnd();
+                var output = myApp.StandardOutput.ReadToEndAsync();
+                string RetVal = myApp.StandardError.ReadToEnd() + output.Result;
                 myApp.WaitForExit();
+                myApp.Dispose();
 
                 return RetVal;
             }

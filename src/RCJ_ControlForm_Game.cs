@@ -390,7 +390,7 @@ namespace CS.Rescue
                 //Reduce the socre
                 score -= TotalOnTreasureScore;
 
-                AddSBInfo(robID, "In Trap  " + (-TotalOnTreasureScore), team + "team drove in trap. Lose " + (-TotalOnTreasureScore) + " points.");
+                AddSBInfo(robID, "In Trap  " + (-TotalOnTreasureScore), team + "team drove in trap. Lose " + TotalOnTreasureScore + " points.");
 
                 if (!bCountDown) PlaySound("Trap.wav");
 

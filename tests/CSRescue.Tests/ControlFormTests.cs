@@ -181,5 +181,19 @@ namespace CS.Rescue.Tests
             }
             finally { Close(form); DirectInput.DetachAll(); }
         }
+
+        [Fact]
+        public void ExternalProgramsOutputComesBackWhole()
+        {
+            using (RCJ_ControlForm form = new RCJ_ControlForm("key"))
+            {
+                // More standard output than a pipe holds, then error output.
+                var run = System.Threading.Tasks.Task.Run(() => (string)Call(form, "ShellRun",
+                    "sh", "-c \"head -c 200000 /dev/zero; echo done >&2\"", Path.GetTempPath()));
+                Assert.True(run.Wait(20000));
+                Assert.StartsWith("done\n", run.Result);
+                Assert.Equal(200005, run.Result.Length);
+            }
+        }
     }
 }

@@ -393,6 +393,12 @@ namespace CS.Rescue.Tests
                 }))
                     Dialogs.Click(editor, "C");
                 Assert.Contains("{0,200,0,0,0,0,0,0}", File.ReadAllText(header));
+                // The area bounds stop at 255, the most the header's unsigned char holds.
+                NumericUpDown areaMin = Get<NumericUpDown>(editor, "nUD_Min_A");
+                areaMin.Value = 250;
+                for (int i = 0; i < 10; i++) areaMin.UpButton();
+                Assert.Equal(255, blue.colors.Last().AMin);
+                Assert.Equal(255, blue.colors.Last().AMax);
 
                 Dialogs.Click(editor, "Save");
                 Robot next = new Robot(CSF.GetFullFile("User/Rescue/Robot/CsBot.rdi", CSFolder.CsRescueRoot), new Vector3(), new Vector3());
@@ -401,6 +407,9 @@ namespace CS.Rescue.Tests
                 list.SelectedIndex = list.Items.Count - 1;
                 Dialogs.Click(editor, "Delete");
                 Assert.DoesNotContain(blue.colors, c => c.Name == "ball");
+                // With no range selected, the colour space still reaches the robot.
+                Get<RadioButton>(editor, "radio_HSL").Checked = true;
+                Assert.False(blue.bRGBColorSpace);
                 editor.Close();
             }
             finally { Close(form); }

@@ -81,6 +81,9 @@ namespace CS.Rescue.Tests
                 Assert.Same(all.Field2, FieldDesigner.FindField(new Vector3(1f, 0f, 10.8f)));
                 Assert.Null(FieldDesigner.FindField(new Vector3(0f, 0f, 5f)));
                 Assert.Equal(240, all.FieldMap1.Width);
+                // A camera frame shown in the map box leaves the field map it replaces usable.
+                form.CameraImage = new System.Drawing.Bitmap(4, 4);
+                Assert.Equal(240, all.FieldMap1.Width);
 
                 Assert.Equal(new[] { 0, 1, 2, 0 }, all.Field1.Gems.Select(g => g.ObjID));
                 Assert.Equal(-0.9f, all.Field1.field_info.StartBlue.X);
@@ -94,6 +97,16 @@ namespace CS.Rescue.Tests
                 Assert.EndsWith("Box.obj", all.EnObjs[1].State.Assets.Mesh);
                 Assert.Equal(FieldObjectType.Start_Box, all.Field2.IsInObjectBox(0.1f, -0.1f));
             }
+        }
+
+        [Fact]
+        public void EnvironmentCopyKeepsEachObjectsTransparencyAndID()
+        {
+            EnvCFG env = new EnvCFG();
+            env.Objects.Add(new EnvObjPara { ObjFile = "Box.obj", bTransparent = true });
+            EnvObjPara copy = ((EnvCFG)env.Clone()).Objects.Single();
+            Assert.True(copy.bTransparent);
+            Assert.Equal(env.Objects[0].MyID, copy.MyID);
         }
 
         [Fact]

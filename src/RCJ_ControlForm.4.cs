@@ -618,7 +618,7 @@ namespace CS.Rescue
         /// <summary>
         /// Connect to real robot. 
         /// </summary>
-        private bool ConectRealRobot(ref WheelBot_Real robot)
+        internal static bool ConectRealRobot(ref WheelBot_Real robot)
         {
             if (robot == null) return false;
 

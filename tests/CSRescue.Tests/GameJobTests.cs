@@ -425,14 +425,13 @@ namespace CS.Rescue.Tests
                 try
                 {
                     AllEntities all = Entities(form);
-                    object[] robot = { all.Real_Blue };
                     bool connected;
                     using (new Dialogs().On<AddRealRobotForm>(f =>
                     {
                         Dialogs.AllControls(f).OfType<ComboBox>().Single().SelectedItem = standIn.Pty;
                         Dialogs.Click(f, "OK");
                     }))
-                        connected = (bool)Call(form, "ConectRealRobot", robot);
+                        connected = RCJ_ControlForm.ConectRealRobot(ref all.Real_Blue);
                     Assert.True(connected && all.Real_Blue.bConnected);
                     Call(form, "SelectRobot", all.Real_Blue);
 
@@ -488,7 +487,7 @@ namespace CS.Rescue.Tests
                     {
                         // Blue is connected and selected before the game, as its button does;
                         // Red is connected in the game's setup step.
-                        Assert.True((bool)Call(form, "ConectRealRobot", new object[] { all.Real_Blue }));
+                        Assert.True(RCJ_ControlForm.ConectRealRobot(ref all.Real_Blue));
                         Call(form, "SelectRobot", all.Real_Blue);
                         using (new Dialogs().On<RealbotConfigForm>(f => f.BeginInvoke((MethodInvoker)delegate
                         {

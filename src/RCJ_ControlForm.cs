@@ -598,7 +598,7 @@ namespace CS.Rescue
 
             #region 專業使用者需輸入密碼
             // The password is asked for the configuration that the form finally runs with.
-            if (sys_config != null && sys_config.User == RSUserType.Professional)
+            if (sys_config.User == RSUserType.Professional)
             {
                 PasswordForm pwf = new PasswordForm();
                 pwf.ShowDialog();

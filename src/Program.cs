@@ -359,14 +359,16 @@ namespace CS.Rescue
                     {
                         // The state is read fresh on every call, so the change flags below
                         // describe this poll only.
-                        var state = gsi.gsd.GetState();
+                        // A device that fails to report has nothing new this poll, and the
+                        // devices after it are still read.
+                        Microsoft.Robotics.Input.JoystickState state;
+                        try { state = gsi.gsd.GetState(); }
+                        catch { gsi.gss.bChanged = false; continue; }
                         gsi.gss.bButtonChanged = false;
                         gsi.gss.bAxsChanged = false;
 
-                        // bButtons has 12 slots. A device reporting more buttons throws at the
-                        // copy, and the catch below then ends the update for every remaining
-                        // device in this poll.
-                        for (int bi = 0; bi < state.Buttons.Length; bi++)
+                        // bButtons has 12 slots; buttons past them are not read.
+                        for (int bi = 0; bi < state.Buttons.Length && bi < gsi.gss.bButtons.Length; bi++)
                         {
                             gsi.gss.bButtons[bi] = state.Buttons[bi];
                             if (state.Buttons[bi])

@@ -81,14 +81,14 @@ namespace CS.Rescue.Tests
                 controllers.Update();
                 Assert.False(info.bChanged);
 
-                // A pad with more buttons than the slots ends the poll of every later pad.
+                // A pad with more buttons than the slots is read up to them, and later pads too.
                 DirectInput.DetachAll();
                 DirectInput.Attach(new Device("Big pad") { State = new JoystickState { Buttons = new bool[13] } });
                 DirectInput.Attach(pad);
                 controllers.SearchGameSticks();
                 pad.State.Y = 300;
                 controllers.Update();
-                Assert.Equal(0, controllers.gsic[1].gss.y);
+                Assert.Equal(300, controllers.gsic[1].gss.y);
             }
             finally
             {

@@ -53,9 +53,9 @@ namespace CS.Rescue
         private int selected_idx;
         private TextBox textBox_Name;
 
-        public ColorDefinationForm(DIY_WheelWithArm_RobotEntity ixdebex)
+        public ColorDefinationForm(DIY_WheelWithArm_RobotEntity robot)
         {
-            this.rob = ixdebex;
+            this.rob = robot;
             this.InitializeComponent();
             if (this.rob.colors != null)
             {
@@ -459,7 +459,7 @@ namespace CS.Rescue
             this.textBox_Name.Name = "textBox_Name";
             this.textBox_Name.Size = new System.Drawing.Size(0x84, 0x16);
             this.textBox_Name.TabIndex = 7;
-            this.textBox_Name.TextChanged += new System.EventHandler(this.textBox1_TextChanged);
+            this.textBox_Name.TextChanged += new System.EventHandler(this.textBox_Name_TextChanged);
             this.label6.AutoSize = true;
             this.label6.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
             this.label6.Location = new System.Drawing.Point(0xe0, 0x1df);
@@ -617,7 +617,7 @@ namespace CS.Rescue
             {
                 this.bColors_Selected_Update = true;
                 this.selected_idx = this.list_Colors.SelectedIndex;
-                // Setting the name fires textBox1_TextChanged, which writes the same name back
+                // Setting the name fires textBox_Name_TextChanged, which writes the same name back
                 // into curColor and refreshes its list entry.
                 this.textBox_Name.Text = this.curColor.Name;
                 // bColors_Selected_Update stays true while the spinners are filled from the stored
@@ -804,7 +804,7 @@ namespace CS.Rescue
             this.UpdateColorRange();
         }
 
-        private void textBox1_TextChanged(object sender, EventArgs e)
+        private void textBox_Name_TextChanged(object sender, EventArgs e)
         {
             if (this.curColor != null)
             {

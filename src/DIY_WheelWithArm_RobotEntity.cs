@@ -204,13 +204,13 @@ namespace CS.Rescue.Lib
             message = output.message;
         }
 
-        /// <summary>Point k exists in the teleport tables of World2's field (entry 0 is the rules' own).</summary>
         int LoadedObjects()
         {
             GameRobot record = GameRobot;
             return record == null ? 0 : record.GetTotalGemNum();
         }
 
+        /// <summary>Point k exists in the teleport tables of World2's field (entry 0 is the rules' own).</summary>
         internal static bool IsTeleportPoint(int k)
         {
             if (k <= 0) return false;

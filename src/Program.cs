@@ -135,12 +135,12 @@ namespace CS.Rescue
                 Count[(int)gem.type]++;
             }
 
-            // zeroScore ends up as the number of complete red-green-blue sets on board, capped at
+            // setCount ends up as the number of complete red-green-blue sets on board, capped at
             // 2. For example, red 2, green 1 and blue 2 gives 1; two of each or more gives 2.
-            int zeroScore = 2;
-            if (zeroScore > Count[(int)Lib.GemType.BlueGem]) zeroScore = Count[(int)Lib.GemType.BlueGem];
-            if (zeroScore > Count[(int)Lib.GemType.RedGem]) zeroScore = Count[(int)Lib.GemType.RedGem];
-            if (zeroScore > Count[(int)Lib.GemType.GreenGem]) zeroScore = Count[(int)Lib.GemType.GreenGem];
+            int setCount = 2;
+            if (setCount > Count[(int)Lib.GemType.BlueGem]) setCount = Count[(int)Lib.GemType.BlueGem];
+            if (setCount > Count[(int)Lib.GemType.RedGem]) setCount = Count[(int)Lib.GemType.RedGem];
+            if (setCount > Count[(int)Lib.GemType.GreenGem]) setCount = Count[(int)Lib.GemType.GreenGem];
 
             // In World1 a combination is paid as reward with score 0. In other states it is paid
             // as score with reward 0. Callers must read the field that matches the state.
@@ -149,13 +149,13 @@ namespace CS.Rescue
                 GemSeq = "RGB";
                 // One set pays 90 and two sets pay 180. Only Blue1 and Red1 get a super gem here;
                 // any other robot falls through to the "no gem" result, with GemSeq cleared again.
-                if (zeroScore == 1 && robID == RobotID.Blue1) return new LoadGem(Lib.GemType.Super1Gem, 0, 90);
-                else if (zeroScore == 1 && robID == RobotID.Red1) return new LoadGem(Lib.GemType.Super2Gem, 0, 90);
+                if (setCount == 1 && robID == RobotID.Blue1) return new LoadGem(Lib.GemType.Super1Gem, 0, 90);
+                else if (setCount == 1 && robID == RobotID.Red1) return new LoadGem(Lib.GemType.Super2Gem, 0, 90);
                 else
                 {
                     GemSeq = "RRGGBB";
-                    if (zeroScore == 2 && robID == RobotID.Blue1) return new LoadGem(Lib.GemType.Super3Gem, 0, 180);
-                    else if (zeroScore == 2 && robID == RobotID.Red1) return new LoadGem(Lib.GemType.Super4Gem, 0, 180);
+                    if (setCount == 2 && robID == RobotID.Blue1) return new LoadGem(Lib.GemType.Super3Gem, 0, 180);
+                    else if (setCount == 2 && robID == RobotID.Red1) return new LoadGem(Lib.GemType.Super4Gem, 0, 180);
                     else
                     {
                         GemSeq = "";
@@ -166,10 +166,10 @@ namespace CS.Rescue
                 }
             }
 
-            if (zeroScore == 0) return new LoadGem((Lib.GemType)(-1), 0, 0);
+            if (setCount == 0) return new LoadGem((Lib.GemType)(-1), 0, 0);
             // Outside World1, two full sets give Super3Gem to Blue1 and Super4Gem to every other
             // robot, not just Red1.
-            if (zeroScore == 2)
+            if (setCount == 2)
             {
                 GemSeq = "RRGGBB";
                 if (robID == RobotID.Blue1) return new LoadGem(Lib.GemType.Super3Gem, 180, 0);
@@ -984,7 +984,7 @@ namespace CS.Rescue
         #endregion
 
         #region Handlers
-        IEnumerator<ITask> OmMyShutDownHandler(OmMyShutDown JSSC)
+        IEnumerator<ITask> OmMyShutDownHandler(OmMyShutDown shutdown)
         {
             // Posts a shutdown to the node's control panel.
             base.ControlPanelPort.Shutdown();

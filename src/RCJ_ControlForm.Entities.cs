@@ -52,8 +52,8 @@ namespace CS.Rescue
         bool[] bUnloadObjectStart = new bool[] { true, true };
         int iGameEndCount = 0;
         int tick_count = 0;
-        List<int> Dues = new List<int>();
-        DateTime curTime = DateTime.Now;
+        List<int> TickIntervals = new List<int>();
+        DateTime lastTickTime = DateTime.Now;
 
         bool bLoaded = false;
         bool bCountDown = false;
@@ -68,7 +68,7 @@ namespace CS.Rescue
         Size SensorPanel_Size;
         Size RCJ_ControlFormSize;
 
-        GameState cur_game_state = GameState.Ready;
+        GameState paused_game_state = GameState.Ready;
         string AIString = "";
         Bitmap _cameraImage;
 

@@ -137,7 +137,7 @@ namespace CS.Rescue
 				GameInfo.GameStart_time = System.DateTime.Now - GameInfo.elapse_time;
 				// Restores the state saved by PauseGame, so resuming returns to whichever world
 				// was running rather than to a fixed state.
-				GameInfo.game_state = cur_game_state;
+				GameInfo.game_state = paused_game_state;
 
 				if (GameInfo.bCoSpaceGame)
 				{
@@ -171,7 +171,7 @@ namespace CS.Rescue
 			}
 
 			// Remember the running state before overwriting it; PlayGame reads it back on resume.
-			cur_game_state = GameInfo.game_state;
+			paused_game_state = GameInfo.game_state;
 			GameInfo.game_state = GameState.Pause;
 		}
 

@@ -161,7 +161,7 @@ namespace CS.Rescue
 
             // Elapsed seconds, built from the minutes and seconds components only. Hours are
             // dropped, so the value wraps after 60 minutes.
-            int n1 = GameInfo.elapse_time.Minutes * 60 + GameInfo.elapse_time.Seconds;
+            int elapsedSeconds = GameInfo.elapse_time.Minutes * 60 + GameInfo.elapse_time.Seconds;
             if (GameInfo.game_state == GameState.World1)
 			{
                 // A robot that has teleported, or is serving a penalty, or has quit, is held at
@@ -180,7 +180,7 @@ namespace CS.Rescue
                 }
                 else
                 {
-                    allEntities.Virtual_Blue.ExeAI(n1, 0, 0);
+                    allEntities.Virtual_Blue.ExeAI(elapsedSeconds, 0, 0);
                     GameInfo.BlueTeam.RobA.bInGame = true;
                 }
                 if (GameInfo.RedTeam.RobA.bTeleported)
@@ -199,7 +199,7 @@ namespace CS.Rescue
                 }
                 else
                 {
-                    allEntities.Virtual_Red.ExeAI(n1, 0, 0);
+                    allEntities.Virtual_Red.ExeAI(elapsedSeconds, 0, 0);
                     GameInfo.RedTeam.RobA.bInGame = true;
                 }
             }
@@ -255,7 +255,7 @@ namespace CS.Rescue
                 else
                 {
                     // The third ExeAI argument is 1 in World2 and 0 in World1.
-                    allEntities.Virtual_Blue.ExeAI(n1, 0, 1);
+                    allEntities.Virtual_Blue.ExeAI(elapsedSeconds, 0, 1);
                     GameInfo.BlueTeam.RobA.bInGame = true;
                 }
                 #endregion
@@ -300,7 +300,7 @@ namespace CS.Rescue
                 }
                 else
                 {
-                    allEntities.Virtual_Red.ExeAI(n1, 0, 1);
+                    allEntities.Virtual_Red.ExeAI(elapsedSeconds, 0, 1);
                     GameInfo.RedTeam.RobA.bInGame = true;
                 }
                 #endregion
@@ -326,7 +326,7 @@ namespace CS.Rescue
             // This branch does nothing, so the all-gems setting has no effect in this mode.
             if (sys_config.bStoppedWhenCollectedAllGem) { }
 
-            int n1 = GameInfo.elapse_time.Minutes * 60 + GameInfo.elapse_time.Seconds;
+            int elapsedSeconds = GameInfo.elapse_time.Minutes * 60 + GameInfo.elapse_time.Seconds;
             if (GameInfo.BlueTeam.RobA.PenaltyTime > 0 || GameInfo.BlueTeam.bQuit)
             {
                 allEntities.Real_Blue.SetSpeed(0, 0);
@@ -335,7 +335,7 @@ namespace CS.Rescue
             }
             else
             {
-                allEntities.Virtual_Blue.ExeAI(n1, 0, 1);
+                allEntities.Virtual_Blue.ExeAI(elapsedSeconds, 0, 1);
                 GameInfo.BlueTeam.RobA.bInGame = true;
             }
             if (GameInfo.RedTeam.RobA.PenaltyTime > 0 || GameInfo.RedTeam.bQuit)
@@ -346,7 +346,7 @@ namespace CS.Rescue
             }
             else
             {
-                allEntities.Virtual_Red.ExeAI(n1, 0, 1);
+                allEntities.Virtual_Red.ExeAI(elapsedSeconds, 0, 1);
                 GameInfo.RedTeam.RobA.bInGame = true;
             }
         }
@@ -360,9 +360,9 @@ namespace CS.Rescue
         {
             // Records the real interval between ticks, measured before the load check, so that
             // every tick is logged.
-            int due = (int)((TimeSpan)(DateTime.Now - curTime)).TotalMilliseconds;
-            Dues.Add(due);
-            curTime = DateTime.Now;
+            int interval = (int)(DateTime.Now - lastTickTime).TotalMilliseconds;
+            TickIntervals.Add(interval);
+            lastTickTime = DateTime.Now;
 
             if (bLoaded == false)
                 return;
@@ -448,9 +448,6 @@ namespace CS.Rescue
             #endregion
 
             #region count down
-            // Not used below.
-            int n1 = GameInfo.elapse_time.Minutes * 60 + GameInfo.elapse_time.Seconds;
-
             TimeSpan ts = new TimeSpan(0, GameInfo.CompetitionDuration_CS + GameInfo.CompetitionDuration_VR, 0);
             ts -= GameInfo.elapse_time;
 
@@ -597,7 +594,7 @@ namespace CS.Rescue
         /// no pose differs from slot 0 by more than 0.03 in position or 6 in rotation, the robot is
         /// relocated.
         /// </summary>
-        void CheckMovement_New(DIY_WheelWithArm_RobotEntity robot, DIY_WheelWithArm_RobotEntity oppo_robot,ref int score, GameRobot GIR, RobotID robID, bool bQuit)
+        void CheckMovement(DIY_WheelWithArm_RobotEntity robot, DIY_WheelWithArm_RobotEntity oppo_robot,ref int score, GameRobot GIR, RobotID robID, bool bQuit)
         {
             float PosCri = 0.03f;
             float RotCri = 6;
@@ -637,8 +634,8 @@ namespace CS.Rescue
             if (GameInfo.game_state == GameState.World1 ||
                 GameInfo.game_state == GameState.World2)
             {
-                CheckMovement_New(allEntities.Virtual_Blue, allEntities.Virtual_Red, ref GameInfo.BlueTeam.Score, GameInfo.BlueTeam.RobA, RobotID.Blue1, GameInfo.BlueTeam.bQuit);
-                CheckMovement_New(allEntities.Virtual_Red, allEntities.Virtual_Blue, ref GameInfo.RedTeam.Score, GameInfo.RedTeam.RobA, RobotID.Red1, GameInfo.RedTeam.bQuit);
+                CheckMovement(allEntities.Virtual_Blue, allEntities.Virtual_Red, ref GameInfo.BlueTeam.Score, GameInfo.BlueTeam.RobA, RobotID.Blue1, GameInfo.BlueTeam.bQuit);
+                CheckMovement(allEntities.Virtual_Red, allEntities.Virtual_Blue, ref GameInfo.RedTeam.Score, GameInfo.RedTeam.RobA, RobotID.Red1, GameInfo.RedTeam.bQuit);
             }
 
             if (GameInfo.game_state == GameState.World1 ||
@@ -752,13 +749,13 @@ namespace CS.Rescue
             int num_sticks = game_controlers.gsic.Count;
 
             // Only one joystick is used!
-            int cmd_num = 0;
+            int stick_num = 0;
             int ind = 1;
-            if (num_sticks <= cmd_num)
+            if (num_sticks <= stick_num)
                 return;
 
             bool b360 = false;
-            if (game_controlers.gsic[cmd_num].gsd.ProductName.Contains("360"))
+            if (game_controlers.gsic[stick_num].gsd.ProductName.Contains("360"))
                 b360 = true;
 
             int x = 0;
@@ -767,34 +764,34 @@ namespace CS.Rescue
             if (b360 == false)
             {// Logitech Wireless Gamepad F710             
                 // update motor speeds only when stick new data received               
-                if (game_controlers.gsic[cmd_num].gss.bChanged)
+                if (game_controlers.gsic[stick_num].gss.bChanged)
                 {
                     Command_Count[ind] = 0;
                     //Check the button status
-                    if (game_controlers.gsic[cmd_num].gss.bButtons[0]) //up
+                    if (game_controlers.gsic[stick_num].gss.bButtons[0]) //up
                         y = 1000;
-                    if (game_controlers.gsic[cmd_num].gss.bButtons[2]) //down
+                    if (game_controlers.gsic[stick_num].gss.bButtons[2]) //down
                         y = -1000;
-                    if (game_controlers.gsic[cmd_num].gss.bButtons[1]) //right
+                    if (game_controlers.gsic[stick_num].gss.bButtons[1]) //right
                         x = 1000;
-                    if (game_controlers.gsic[cmd_num].gss.bButtons[3]) //left
+                    if (game_controlers.gsic[stick_num].gss.bButtons[3]) //left
                         x = -1000;
 
                     // Stick movement overrides the button values.
-                    if (game_controlers.gsic[cmd_num].gss.bAxsChanged)
+                    if (game_controlers.gsic[stick_num].gss.bAxsChanged)
                     {
-                        x = game_controlers.gsic[cmd_num].gss.x;
-                        y = game_controlers.gsic[cmd_num].gss.y;
+                        x = game_controlers.gsic[stick_num].gss.x;
+                        y = game_controlers.gsic[stick_num].gss.y;
                     }
 
                     DriveRobot(x, y);
                 }
                 else
                 {
-                    if (!game_controlers.gsic[cmd_num].gss.bButtons[0] &&
-                        !game_controlers.gsic[cmd_num].gss.bButtons[2] &&
-                        !game_controlers.gsic[cmd_num].gss.bButtons[1] &&
-                        !game_controlers.gsic[cmd_num].gss.bButtons[3])
+                    if (!game_controlers.gsic[stick_num].gss.bButtons[0] &&
+                        !game_controlers.gsic[stick_num].gss.bButtons[2] &&
+                        !game_controlers.gsic[stick_num].gss.bButtons[1] &&
+                        !game_controlers.gsic[stick_num].gss.bButtons[3])
                     {
                         DriveRobot(0, 0);
                     }
@@ -802,20 +799,20 @@ namespace CS.Rescue
             }
             else
             { // XBOX 360
-                if (game_controlers.gsic[cmd_num].gss.bChanged)
+                if (game_controlers.gsic[stick_num].gss.bChanged)
                 {
                     Command_Count[ind] = 0;
-                    if (game_controlers.gsic[cmd_num].gss.bAxsChanged)
+                    if (game_controlers.gsic[stick_num].gss.bAxsChanged)
                     {
-                        x = game_controlers.gsic[cmd_num].gss.x;
-                        y = game_controlers.gsic[cmd_num].gss.y;
+                        x = game_controlers.gsic[stick_num].gss.x;
+                        y = game_controlers.gsic[stick_num].gss.y;
 
                         // If the left stick is inside the dead zone of 20, the right stick is used
                         // instead.
                         if (Math.Abs(x) < 20 && Math.Abs(y) < 20)
                         {
-                            x = game_controlers.gsic[cmd_num].gss.rx;
-                            y = game_controlers.gsic[cmd_num].gss.ry;
+                            x = game_controlers.gsic[stick_num].gss.rx;
+                            y = game_controlers.gsic[stick_num].gss.ry;
                         }
 
                         // y is negated so that pushing the stick up drives forward.

@@ -388,25 +388,25 @@ namespace CS.Rescue
                 if (fo.ObjType == FieldObjectType.Entity)
                 {
                     string MeshFilename = FolderPathA + @"Entity\" + _VE.GetObjFN(fo.ObjID);
-                    RE_TriAngleMeshEntity mroomEnt = new RE_TriAngleMeshEntity(
+                    RE_TriAngleMeshEntity envObjEnt = new RE_TriAngleMeshEntity(
                         new Vector3(fo.CX, fo.CV, fo.CY),
                         MeshFilename, null);
-                    mroomEnt.Rotation = new Microsoft.Xna.Framework.Vector3(fo.rX, fo.Rot, fo.rZ);
+                    envObjEnt.Rotation = new Microsoft.Xna.Framework.Vector3(fo.rX, fo.Rot, fo.rZ);
 
                     // Each placement gets a new Guid, so entity names stay unique even when
                     // several objects use the same ObjID. The name prefix "EO_" marks them as
                     // environment objects.
                     fo.MyID = Guid.NewGuid();
-                    mroomEnt.State.Name = "EO_" + fo.MyID.ToString();
+                    envObjEnt.State.Name = "EO_" + fo.MyID.ToString();
                     //set hide or show time
                     EnvObjDesp eod = _VE.GetObjDesp(fo.ObjID);
                     // Appear and disappear times come from the object description, not from the
                     // placement, so every placement of one ObjID shares the same timing.
-                    mroomEnt.SetShowTime(eod.AppearTime, eod.DisappearTime);
+                    envObjEnt.SetShowTime(eod.AppearTime, eod.DisappearTime);
 
-                    SimulationEngine.GlobalInstancePort.Insert(mroomEnt);
+                    SimulationEngine.GlobalInstancePort.Insert(envObjEnt);
 
-                    allEntities.EnObjs.Add(mroomEnt);
+                    allEntities.EnObjs.Add(envObjEnt);
                 }
 
             }
@@ -416,20 +416,20 @@ namespace CS.Rescue
                 if (fo.ObjType == FieldObjectType.Entity)
                 {
                     string MeshFilename = FolderPathA + @"Entity\" + _VE.GetObjFN(fo.ObjID);
-                    RE_TriAngleMeshEntity mroomEnt = new RE_TriAngleMeshEntity(
+                    RE_TriAngleMeshEntity envObjEnt = new RE_TriAngleMeshEntity(
                         new Vector3(fo.CX + allEntities.Field2.Position.X, fo.CV, fo.CY + allEntities.Field2.Position.Z),
                         MeshFilename, null);
-                    mroomEnt.Rotation = new Microsoft.Xna.Framework.Vector3(fo.rX, fo.Rot, fo.rZ);
+                    envObjEnt.Rotation = new Microsoft.Xna.Framework.Vector3(fo.rX, fo.Rot, fo.rZ);
 
                     fo.MyID = Guid.NewGuid();
-                    mroomEnt.State.Name = "EO_" + fo.MyID.ToString();
+                    envObjEnt.State.Name = "EO_" + fo.MyID.ToString();
                     //set hide or show time
                     EnvObjDesp eod = _VE.GetObjDesp(fo.ObjID);
-                    mroomEnt.SetShowTime(eod.AppearTime, eod.DisappearTime);
+                    envObjEnt.SetShowTime(eod.AppearTime, eod.DisappearTime);
 
-                    SimulationEngine.GlobalInstancePort.Insert(mroomEnt);
+                    SimulationEngine.GlobalInstancePort.Insert(envObjEnt);
 
-                    allEntities.EnObjs.Add(mroomEnt);
+                    allEntities.EnObjs.Add(envObjEnt);
                 }
             }
             #endregion
@@ -654,9 +654,9 @@ namespace CS.Rescue
 
             // 加入場景管理器
             if (sys_config.Category != CSCategory.PRI)
-                allEntities.ViewUpdater.Category = 2;
+                allEntities.ViewUpdater.WorldCount = 2;
             else
-                allEntities.ViewUpdater.Category = 1;
+                allEntities.ViewUpdater.WorldCount = 1;
 
             // 加入機器人
             if (sys_config.BotType == CsBotType.DIY)
@@ -719,9 +719,9 @@ namespace CS.Rescue
             #region 設定有謎題的場景物體的機器人參考
             // Environment objects that hold puzzles need references to both robots. EnObjs must
             // already be filled by the field load.
-            foreach (RE_TriAngleMeshEntity z
+            foreach (RE_TriAngleMeshEntity envObj
                     in allEntities.EnObjs)
-                z.SetRobots(allEntities.Virtual_Blue, allEntities.Virtual_Red); 
+                envObj.SetRobots(allEntities.Virtual_Blue, allEntities.Virtual_Red); 
             #endregion
 
             if (sys_config.Category != CSCategory.PRI)

@@ -12,7 +12,7 @@ namespace CS.Rescue.Lib
     public class ViewUpdateEntity : VisualEntity
     {
         /// <summary>How many worlds the category plays: 1 for PRI, 2 for the others.</summary>
-        public int Category;
+        public int WorldCount;
         public int FieldID = 1;
 
         /// <summary>The field the camera shows; 0 while it shows none.</summary>

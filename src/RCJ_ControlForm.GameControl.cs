@@ -241,10 +241,7 @@ namespace CS.Rescue
 		}
 		private bool StopGame()
 		{
-			string str = "";
-			str = "Stop?";
-
-			if (MessageBox.Show(str, "Confirm", MessageBoxButtons.YesNo) == DialogResult.Yes)
+			if (MessageBox.Show("Stop?", "Confirm", MessageBoxButtons.YesNo) == DialogResult.Yes)
 			{
 				StopRobot_and_EndGame();
 				Enter_Ready();
@@ -642,7 +639,6 @@ namespace CS.Rescue
 			// removed before the search and added back afterwards. W is the yaw angle.
 			Vector4 newPosRot = fld.FindNearestResetPoint(rob.Position - offset, rob.Rotation,
 				GetOppoRobotPos(robID), false);
-			Vector3 Parent_offset = new Vector3(0, 0, 0);//z-axis should be reversed.
 			rob.SetPose(new Vector3(newPosRot.X, newPosRot.Y, newPosRot.Z) + offset,
 				new Vector3(0, newPosRot.W, 0));
 			// Frozen for 9000 ms worth of timer ticks; e.g. with a 50 ms interval this is 180

@@ -112,7 +112,7 @@ namespace CS.Rescue
                         // cannot interact while it waits for World2.
                         if (indexBlue > 0)
                         {
-                            (allEntities.Virtual_Blue).SetPose(new Vector3(1000, 0, 1000), new Vector3(0, 0, 0));
+                            allEntities.Virtual_Blue.SetPose(new Vector3(1000, 0, 1000), new Vector3(0, 0, 0));
                             GameInfo.BlueTeam.RobA.bTeleported = true;
                             GameInfo.BlueTeam.RobA.TeleportTime = GameInfo.elapse_time;
 
@@ -129,7 +129,7 @@ namespace CS.Rescue
                         }
                         else if (GameInfo.elapse_time.TotalSeconds > GameInfo.CompetitionDuration_CS * 60)
                         {
-                            (allEntities.Virtual_Blue).SetPose(new Vector3(1000, 0, 1000), new Vector3(0, 0, 0));
+                            allEntities.Virtual_Blue.SetPose(new Vector3(1000, 0, 1000), new Vector3(0, 0, 0));
                             GameInfo.BlueTeam.RobA.bTeleported = true;
                             GameInfo.BlueTeam.RobA.TeleportTime = GameInfo.elapse_time;
                         }
@@ -140,7 +140,7 @@ namespace CS.Rescue
                     {
                         if (indexRed > 0)
                         {
-                            (allEntities.Virtual_Red).SetPose(new Vector3(1000, 0, 1000), new Vector3(0, 0, 0));
+                            allEntities.Virtual_Red.SetPose(new Vector3(1000, 0, 1000), new Vector3(0, 0, 0));
                             GameInfo.RedTeam.RobA.bTeleported = true;
                             GameInfo.RedTeam.RobA.TeleportTime = GameInfo.elapse_time;
                             GameInfo.RedTeam.Score += 100;
@@ -150,7 +150,7 @@ namespace CS.Rescue
                         }
                         else if (GameInfo.elapse_time.TotalSeconds > GameInfo.CompetitionDuration_CS * 60)
                         {
-                            (allEntities.Virtual_Red).SetPose(new Vector3(1000, 0, 1000), new Vector3(0, 0, 0));
+                            allEntities.Virtual_Red.SetPose(new Vector3(1000, 0, 1000), new Vector3(0, 0, 0));
                             GameInfo.RedTeam.RobA.bTeleported = true;
                             GameInfo.RedTeam.RobA.TeleportTime = GameInfo.elapse_time;
                         }
@@ -169,13 +169,13 @@ namespace CS.Rescue
                 // relocating it.
                 if (GameInfo.BlueTeam.RobA.bTeleported)
                 {
-                    (allEntities.Virtual_Blue).SetSpeed(0, 0);
+                    allEntities.Virtual_Blue.SetSpeed(0, 0);
                     GameInfo.BlueTeam.RobA.bInGame = false;
                 }
                 else if (GameInfo.BlueTeam.RobA.PenaltyTime > 0 ||
                     GameInfo.BlueTeam.bQuit)
                 {
-                    (allEntities.Virtual_Blue).SetSpeed(0, 0);
+                    allEntities.Virtual_Blue.SetSpeed(0, 0);
                     GameInfo.BlueTeam.RobA.bInGame = false;
                 }
                 else
@@ -187,14 +187,14 @@ namespace CS.Rescue
                 {
                     // The real Red robot is stopped along with the virtual one.
                     allEntities.Real_Red.SetSpeed(0, 0);
-                    (allEntities.Virtual_Red).SetSpeed(0, 0);
+                    allEntities.Virtual_Red.SetSpeed(0, 0);
                     GameInfo.RedTeam.RobA.bInGame = false;
                 }
                 else if (GameInfo.RedTeam.RobA.PenaltyTime > 0 ||
                 GameInfo.RedTeam.bQuit)
                 {
                     allEntities.Real_Red.SetSpeed(0, 0);
-                    (allEntities.Virtual_Red).SetSpeed(0, 0);
+                    allEntities.Virtual_Red.SetSpeed(0, 0);
                     GameInfo.RedTeam.RobA.bInGame = false;
                 }
                 else
@@ -211,24 +211,24 @@ namespace CS.Rescue
                 // written at most 3 times, so it is not reset every tick.
                 if ((GameInfo.elapse_time - GameInfo.BlueTeam.RobA.TeleportTime).TotalSeconds <= -2)
                 {
-                    (allEntities.Virtual_Blue).SetSpeed(0, 0);
+                    allEntities.Virtual_Blue.SetSpeed(0, 0);
                     GameInfo.BlueTeam.RobA.bInGame = false;
                     if (PlaceCount_Blue < 3)
                     {
                         PlaceCount_Blue++;
-                        (allEntities.Virtual_Blue).SetPose(new Vector3(1000, 0, 1000), new Vector3(0, 0, 0));
+                        allEntities.Virtual_Blue.SetPose(new Vector3(1000, 0, 1000), new Vector3(0, 0, 0));
                     }
                 }
                 else if (GameInfo.BlueTeam.RobA.PenaltyTime > 0 ||
                 GameInfo.BlueTeam.bQuit)
                 {
                     allEntities.Real_Blue.SetSpeed(0, 0);
-                    (allEntities.Virtual_Blue).SetSpeed(0, 0);
+                    allEntities.Virtual_Blue.SetSpeed(0, 0);
                     GameInfo.BlueTeam.RobA.bInGame = false;
                 }
                 else if (GameInfo.elapse_time <= GameInfo.BlueTeam.RobA.TeleportTime)
                 {
-                    (allEntities.Virtual_Blue).SetSpeed(0, 0);
+                    allEntities.Virtual_Blue.SetSpeed(0, 0);
                     GameInfo.BlueTeam.RobA.bInGame = false;
                     // While the clock has not yet reached the team's teleport time, the robot is
                     // placed again at its teleport point, for up to 15 ticks. Repeating the
@@ -247,7 +247,7 @@ namespace CS.Rescue
                         Vector3 deposit_pos = field.FindNearestPoint_ForPlacing(
                             new Vector3(teleport_pos.X, teleport_pos.Y, teleport_pos.Z),
                             GetOppoRobotPos(RobotID.Blue1));
-                        (allEntities.Virtual_Blue).SetPose(
+                        allEntities.Virtual_Blue.SetPose(
                             new Vector3(deposit_pos.X + field_off.X, 0.022f, deposit_pos.Z + field_off.Z),
                             new Vector3(0, teleport_pos.W, 0));
                     }
@@ -262,13 +262,13 @@ namespace CS.Rescue
                 #region Red
                 if ((GameInfo.elapse_time - GameInfo.RedTeam.RobA.TeleportTime).TotalSeconds <= -2)
                 {
-                    (allEntities.Virtual_Red).SetSpeed(0, 0);
+                    allEntities.Virtual_Red.SetSpeed(0, 0);
                     GameInfo.RedTeam.RobA.bInGame = false;
 
                     if (PlaceCount_Red < 3)
                     {
                         PlaceCount_Red++;
-                        (allEntities.Virtual_Red).SetPose(new Vector3(1000, 0, 1000), new Vector3(0, 0, 0));
+                        allEntities.Virtual_Red.SetPose(new Vector3(1000, 0, 1000), new Vector3(0, 0, 0));
 
                     }
                 }
@@ -276,12 +276,12 @@ namespace CS.Rescue
                 GameInfo.RedTeam.bQuit)
                 {
                     allEntities.Real_Red.SetSpeed(0, 0);
-                    (allEntities.Virtual_Red).SetSpeed(0, 0);
+                    allEntities.Virtual_Red.SetSpeed(0, 0);
                     GameInfo.RedTeam.RobA.bInGame = false;
                 }
                 else if (GameInfo.elapse_time <= GameInfo.RedTeam.RobA.TeleportTime)
                 {
-                    (allEntities.Virtual_Red).SetSpeed(0, 0);
+                    allEntities.Virtual_Red.SetSpeed(0, 0);
                     GameInfo.RedTeam.RobA.bInGame = false;
 
                     if (PlaceCount_Red < 15)
@@ -293,7 +293,7 @@ namespace CS.Rescue
                         Vector3 deposit_pos = field.FindNearestPoint_ForPlacing(
                             new Vector3(teleport_pos.X, teleport_pos.Y, teleport_pos.Z),
                             GetOppoRobotPos(RobotID.Red1));
-                        (allEntities.Virtual_Red).SetPose(
+                        allEntities.Virtual_Red.SetPose(
                             new Vector3(deposit_pos.X + field_off.X, 0.022f, deposit_pos.Z + field_off.Z),
                             new Vector3(0, teleport_pos.W, 0));
                     }
@@ -330,7 +330,7 @@ namespace CS.Rescue
             if (GameInfo.BlueTeam.RobA.PenaltyTime > 0 || GameInfo.BlueTeam.bQuit)
             {
                 allEntities.Real_Blue.SetSpeed(0, 0);
-                (allEntities.Virtual_Blue).SetSpeed(0, 0);
+                allEntities.Virtual_Blue.SetSpeed(0, 0);
                 GameInfo.BlueTeam.RobA.bInGame = false;
             }
             else
@@ -341,7 +341,7 @@ namespace CS.Rescue
             if (GameInfo.RedTeam.RobA.PenaltyTime > 0 || GameInfo.RedTeam.bQuit)
             {
                 allEntities.Real_Red.SetSpeed(0, 0);
-                (allEntities.Virtual_Red).SetSpeed(0, 0);
+                allEntities.Virtual_Red.SetSpeed(0, 0);
                 GameInfo.RedTeam.RobA.bInGame = false;
             }
             else
@@ -410,9 +410,9 @@ namespace CS.Rescue
 
             // Commands are resent every tick.
             if (allEntities.Real_Blue != null)
-                (allEntities.Real_Blue).ReSendCmd();
+                allEntities.Real_Blue.ReSendCmd();
             if (allEntities.Real_Red != null)
-                (allEntities.Real_Red).ReSendCmd();
+                allEntities.Real_Red.ReSendCmd();
 
             #region joystick handling
 
@@ -662,10 +662,10 @@ namespace CS.Rescue
             switch (robID)
             {
                 case RobotID.Blue1:
-                    op_r_pos.Add((allEntities.Virtual_Red).GetPosition());
+                    op_r_pos.Add(allEntities.Virtual_Red.GetPosition());
                     break;
                 case RobotID.Red1:
-                    op_r_pos.Add((allEntities.Virtual_Blue).GetPosition());
+                    op_r_pos.Add(allEntities.Virtual_Blue.GetPosition());
                     break;
             }
 
@@ -737,9 +737,9 @@ namespace CS.Rescue
 
 
             // Dispatch uses the type name, so it drives only these two robot types.
-            if ((allEntities.SelectedRobot).GetType().ToString().Contains("WheelBot_Real"))
+            if (allEntities.SelectedRobot.GetType().ToString().Contains("WheelBot_Real"))
                 ((WheelBot_Real)allEntities.SelectedRobot).SetSpeed(left, right);
-            else if ((allEntities.SelectedRobot).GetType().ToString().Contains("DIY_WheelWithArm_RobotEntity"))
+            else if (allEntities.SelectedRobot.GetType().ToString().Contains("DIY_WheelWithArm_RobotEntity"))
                 ((DIY_WheelWithArm_RobotEntity)(allEntities.SelectedRobot)).SetSpeed(left, right);
         }
 

@@ -377,7 +377,7 @@ namespace CS.Rescue
                 // The target point is adjusted against the opponent robot's position before
                 // placing.
                 pos = fd.FindNearestPoint_ForPlacing(pos, GetOppoRobotPos(RobotID.Blue1));
-                ((DIY_WheelRobot_Entity)allEntities.Virtual_Blue).SetPose(pos + shift, rot);
+                allEntities.Virtual_Blue.SetPose(pos + shift, rot);
                 return;
             }
 
@@ -385,7 +385,7 @@ namespace CS.Rescue
             {
                 if (GameInfo.RedTeam.bQuit) return;
                 pos = fd.FindNearestPoint_ForPlacing(pos, GetOppoRobotPos(RobotID.Red1));
-                ((DIY_WheelRobot_Entity)allEntities.Virtual_Red).SetPose(pos + shift, rot);
+                allEntities.Virtual_Red.SetPose(pos + shift, rot);
                 return;
             }
         }
@@ -505,7 +505,6 @@ namespace CS.Rescue
             if (sensorCC.Count <= 0) return;
 
             Font myFont = new Font("Arial Black", 9f, FontStyle.Bold, GraphicsUnit.Point, (byte)0);
-            Brush myBrush = Brushes.Black;
 
             for (int i = 0; i < sensorCC.Count; i++)
             {

@@ -155,12 +155,12 @@ namespace CS.Rescue
                     sci.BarPos = new Point(131, ytop + 4 + count * step);
                     sci.DrawType = SensorDrawingType.ProgressBar;
 
-                    // For PRI and BNR, components 47 and 48 are added but disabled. They do not
+                    // For PRI and BNR, Position_X and Position_Y are added but disabled. They do not
                     // advance count, so the next visible sensor takes their row.
                     if(
                         ( sys_config.Category == CSCategory.PRI || sys_config.Category == CSCategory.BNR ) 
                         &&  
-                        ( i == 47 || i == 48 ) 
+                        ( i == (int)COMPONENT_ENUM.Position_X || i == (int)COMPONENT_ENUM.Position_Y ) 
                     )
                         sci.Enable = false;
                     else
@@ -328,7 +328,7 @@ namespace CS.Rescue
 
             // SEC and BNR load the fields with the same flag, and every other category loads
             // without it.
-            bool bSEC = (sys_config.Category == CSCategory.SEC || sys_config.Category == CSCategory.BNR) ? true : false;
+            bool bSEC = sys_config.Category == CSCategory.SEC || sys_config.Category == CSCategory.BNR;
             allEntities.Field1.LoadField2016(ref _VE.World1, bSEC);
 
             allEntities.Field1.Position = new Vector3(0f, 0f, 0f);
@@ -825,7 +825,6 @@ namespace CS.Rescue
             // When All_AIGems is empty, FoundObject stays a new AIGemInfo and the method returns
             // false.
             FoundObject = new AIGemInfo();
-            DateTime start_time = DateTime.Now;
 
             // Indicates that if a robot hits an object
             Microsoft.Xna.Framework.Vector3 left = new Microsoft.Xna.Framework.Vector3(left_CS.X, 0, left_CS.Z);

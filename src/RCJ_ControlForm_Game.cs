@@ -36,7 +36,7 @@ namespace CS.Rescue
             // ignores Silver and Gold, and Red ignores Platinum and Diamond.
             if (!CS.Base.Doc.CSF.bSuperTeam)
             {
-                if ((int)robID == (int)RobotID.Blue1 &&
+                if (robID == RobotID.Blue1 &&
                     (info.type == GemType.Silver || info.type == GemType.Gold))
                     return;
 
@@ -105,7 +105,6 @@ namespace CS.Rescue
         {
             if (!GIR.bUnloadingGem) return;
 
-            DateTime dt = DateTime.Now;
             // Within 6 seconds of LastReplace_Time the pending deposit is cancelled and the robot
             // goes back to searching. The position checks below still run, but bUnloadingGem is
             // now false, so nothing is scored.
@@ -168,7 +167,7 @@ namespace CS.Rescue
                 GIR.bUnloadingGem = false;
 
                 string teamstr = "Blue";
-                if ((int)robID != 0) teamstr = "Red";
+                if (robID != RobotID.Blue1) teamstr = "Red";
 
                 AddSBInfo(robID, "Deposited successfully  +" + regularscore, teamstr + " team deposited sucessfully, add " + regularscore + " points");
                 if (!bCountDown) PlaySound("TreasureBox.wav");
@@ -206,12 +205,12 @@ namespace CS.Rescue
 
             if (_objL == FieldObjectType.Start_Box)
             {
-                if ((int)robID == 0)
+                if (robID == RobotID.Blue1)
                 {  
                     if (!GIR.bUnloadingGem)
                         AddSBInfo(RobotID.Blue1, "Depositing...", "Blue team is depositing");
                 }
-                else if ((int)robID == 1)
+                else if (robID == RobotID.Red1)
                 {
                     if (!GIR.bUnloadingGem)
                         AddSBInfo(RobotID.Red1, "Depositing...", "Red team is depositing");
@@ -241,11 +240,11 @@ namespace CS.Rescue
                 // UpdateUnLoadedScore scores it later, once the robot has left the start box.
                 if (GIR.PenaltyTime <= 0) GIR.bUnloadingGem = true;
 
-                if ((int)robID == 0)
+                if (robID == RobotID.Blue1)
                 {
                     myLog.Log.Add("BlueA  Unload Treasure : Blue Score = " + GameInfo.BlueTeam.Score + ";  --" + GameInfo.elapse_time);
                 }
-                else if ((int)robID == 1)
+                else if (robID == RobotID.Red1)
                 {
                     myLog.Log.Add("RedA Unload Treasure : Red Score = " + GameInfo.RedTeam.Score + ";  --" + GameInfo.elapse_time);
                 }
@@ -256,12 +255,12 @@ namespace CS.Rescue
         {
 
 
-            //1.1 Super Mission Team
+            // Super Mission Team
             if (field == allEntities.Field2 && sys_config.Category != RED_StateMachine.CSCategory.Entry)
                 return allEntities.CurField.IsOutField_NoFrame(robot.Position.X - field.Position.X, robot.Position.Z - field.Position.Z);
 
 
-            //1.2 Entry Team
+            // Entry Team
             double fd = 0.066;
 
             float left_z = (float)(fd * Math.Cos((45 + robot.Rotation.Y) * 3.14159 / 180));
@@ -395,11 +394,11 @@ namespace CS.Rescue
                 if (!bCountDown) PlaySound("Trap.wav");
 
 
-                if ((int)robID == 0)
+                if (robID == RobotID.Blue1)
                 {
                     myLog.Log.Add("BlueA  In Trap : Blue Score = " + GameInfo.BlueTeam.Score + ";  --" + GameInfo.elapse_time);
                 }
-                else if ((int)robID == 1)
+                else if (robID == RobotID.Red1)
                 {
                     myLog.Log.Add("RedA In Trap : Red Score = " + GameInfo.RedTeam.Score + ";  --" + GameInfo.elapse_time);
                 }
@@ -420,7 +419,7 @@ namespace CS.Rescue
             if (bQuit) return;
             // In super-team mode, scoring for both teams waits until Blue has teleported. Trap and
             // boundary tests below still run either way.
-            bool bPlaying = (CS.Base.Doc.CSF.bSuperTeam && !GameInfo.BlueTeam.RobA.bTeleported) ? false : true;
+            bool bPlaying = !(CS.Base.Doc.CSF.bSuperTeam && !GameInfo.BlueTeam.RobA.bTeleported);
 
             if (bPlaying)
             {
@@ -499,7 +498,7 @@ namespace CS.Rescue
             {
                 // Until the first phase is nearly over, all placement and teleport state is held
                 // at zero. This keeps early teleports from counting.
-                if ((double)GameInfo.elapse_time.TotalSeconds < (GameInfo.CompetitionDuration_CS - GameInfo.CompetitionDuration_CS_Diff) * 60)
+                if (GameInfo.elapse_time.TotalSeconds < (GameInfo.CompetitionDuration_CS - GameInfo.CompetitionDuration_CS_Diff) * 60)
                 {
                     PlaceCount_Blue = 0;
                     PlaceCount_Red = 0;
@@ -710,7 +709,7 @@ namespace CS.Rescue
             {
                 // The same early-phase reset as the super-team version. This version has no
                 // coupled Red teleport and no AI for Red before it teleports.
-                if ((double)GameInfo.elapse_time.TotalSeconds < (GameInfo.CompetitionDuration_CS - GameInfo.CompetitionDuration_CS_Diff) * 60)
+                if (GameInfo.elapse_time.TotalSeconds < (GameInfo.CompetitionDuration_CS - GameInfo.CompetitionDuration_CS_Diff) * 60)
                 {
                     PlaceCount_Blue = 0;
                     PlaceCount_Red  = 0;

@@ -39,9 +39,8 @@ namespace CS.Rescue.Lib
         public override void Update(FrameUpdate update)
         {
             double seconds = GameInfo.elapse_time.TotalSeconds;
-            bool show = GameInfo.game_state == GameState.Ready ||
+            Shown = GameInfo.game_state == GameState.Ready ||
                 (seconds >= appearTime && (disappearTime <= 0 || seconds < disappearTime));
-            Shown = show;
         }
     }
 }

@@ -32,7 +32,7 @@ namespace CS.Rescue
         private Label label_RGB;
         private Label label_XY;
         private ListBox list_Colors;
-        private List<ColorRange> colors = new List<ColorRange>();
+        private List<ColorRange> savedColors = new List<ColorRange>();
         private bool savedRGBColorSpace;
         private bool bColors_Selected_Update = false;
         private NumericUpDown nUD_Max_A;
@@ -62,8 +62,8 @@ namespace CS.Rescue
                 foreach (ColorRange range in this.rob.colors)
                 {
                     // The list box shows the robot's own range objects, so edits go straight into
-                    // rob.colors. The clones in colors are kept apart from them.
-                    this.colors.Add(range.Clone());
+                    // rob.colors. The clones in savedColors are kept apart from them.
+                    this.savedColors.Add(range.Clone());
                     this.list_Colors.Items.Add(range);
                 }
             }
@@ -167,7 +167,7 @@ namespace CS.Rescue
             if (MessageBox.Show("Quit without save changes?", "Confirm", MessageBoxButtons.YesNo) == DialogResult.Yes)
             {
                 this.rob.colors.Clear();
-                foreach (ColorRange range in this.colors)
+                foreach (ColorRange range in this.savedColors)
                 {
                     this.rob.colors.Add(range.Clone());
                 }
@@ -200,7 +200,7 @@ namespace CS.Rescue
             // Saving stores the robot's current ranges, which already carry every edit made in
             // this window; they become what Cancel returns to.
             this.rob.SaveColorRanges();
-            this.colors = this.rob.colors.ConvertAll(range => range.Clone());
+            this.savedColors = this.rob.colors.ConvertAll(range => range.Clone());
             this.savedRGBColorSpace = this.rob.bRGBColorSpace;
         }
 

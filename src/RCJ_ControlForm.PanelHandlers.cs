@@ -677,11 +677,11 @@ namespace CS.Rescue
         private void SelectRobot(VisualEntity robot)
         {
             // The selection switches even when the previous real robot stays connected.
-            VisualEntity vel_robot = allEntities.SelectedRobot;
+            VisualEntity previous_robot = allEntities.SelectedRobot;
             allEntities.SelectedRobot = robot;
 
             // Disconnect the Real Robot
-            if (vel_robot == allEntities.Real_Blue || vel_robot == allEntities.Real_Red)
+            if (previous_robot == allEntities.Real_Blue || previous_robot == allEntities.Real_Red)
             {
                 // During a real-to-virtual game, ready to start, in either world or paused, the
                 // previous real robot is left connected.
@@ -690,7 +690,7 @@ namespace CS.Rescue
                 if (GameInfo.bCoSpaceGame && GameInfo.game_state == GameState.Pause) return;
                 if (GameInfo.bCoSpaceGame && GameInfo.game_state == GameState.World2) return;
 
-                DisConectRealRobot(vel_robot);
+                DisConectRealRobot(previous_robot);
             }
         }
 
